@@ -1,0 +1,41 @@
+using MvvmFoundation.Wpf;
+
+namespace MvvM_Helpers.ViewModel
+{
+    /// <summary>
+    /// Bindable wrapper around one data object of type T.
+    /// </summary>
+    public class DataViewModel<T> : ObservableObject
+    {
+        protected T _Data;
+
+        public DataViewModel() { }
+
+        public DataViewModel(T data)
+        {
+            _Data = data;
+        }
+
+        public T Data
+        {
+            get { return _Data; }
+            set
+            {
+                _Data = value;
+                RaisePropertyChanged("Data");
+            }
+        }
+
+        /// <summary>Replaces the wrapped data and tells every binding that all properties changed.</summary>
+        public void Set(T data)
+        {
+            _Data = data;
+            RaisePropertyChanged(string.Empty);
+        }
+
+        public T Get()
+        {
+            return _Data;
+        }
+    }
+}

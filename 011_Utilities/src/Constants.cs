@@ -1,0 +1,6 @@
+namespace Utilities
+{
+    public static class Constants
+    {
+    }
+}
