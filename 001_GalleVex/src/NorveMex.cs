@@ -192,7 +192,7 @@ namespace GalleVex
         }
         public bool getTempCompVal(ref HumCalibration.CalibrationPoint dat)
         {
-            byte[] datai;
+            ushort[] datai;
             // 14 registers match the writer: 2 for the flag plus 12 for the point fields, read in
             // the same order as setTempCompVal writes them.
             datai = _Modbus.Interface.ReadHoldingRegisters(62004, 14);
@@ -220,7 +220,7 @@ namespace GalleVex
 
         public float getAmbientTempOffset()
         {
-            byte[] datai;
+            ushort[] datai;
             datai = _Modbus.Interface.ReadHoldingRegisters(62010, 2);
             var mBufStream = new ModbusLib.ModbusStreamReader(datai, _Modbus.WordOrder);
             return mBufStream.ReadFloat();
@@ -364,7 +364,7 @@ namespace GalleVex
             return odat;
         }
 
-        public void setAutoCalTempComp(AutoCalibrationTemperature set)
+        public void setAutoCalTempComp(AutoCalibrationTemperatureCompensation set)
         {
             var mBufStream = new ModbusLib.ModbusStreamWriter(_Modbus.WordOrder);
             mBufStream.Write((UInt16)(set.Enable ? 1 : 0));
@@ -375,9 +375,9 @@ namespace GalleVex
 
             _Modbus.Interface.WriteMultipleRegisters(62020, mBufStream.GetBuffer());
         }
-        public AutoCalibrationTemperature getAutoCalTempComp()
+        public AutoCalibrationTemperatureCompensation getAutoCalTempComp()
         {
-            var dat = new AutoCalibrationTemperature();
+            var dat = new AutoCalibrationTemperatureCompensation();
             // 9 registers: one 16-bit enable word plus four floats.
             var datai = _Modbus.Interface.ReadHoldingRegisters(62020, 9);
             var mBufStream = new ModbusLib.ModbusStreamReader(datai, _Modbus.WordOrder);

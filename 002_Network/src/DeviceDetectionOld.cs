@@ -28,6 +28,11 @@ namespace Network
         private const Int32 PORT_NUMBER = 8800;
 
         /// <summary>
+        /// Where the search request goes: the broadcast address, or 127.0.0.1 for tests and tries.
+        /// </summary>
+        public static IPAddress SearchAddress = IPAddress.Broadcast;
+
+        /// <summary>
         /// An empty filter keeps every reply. A non-empty filter keeps only replies whose type byte
         /// is in the list. Results are in arrival order.
         /// </summary>
@@ -38,7 +43,7 @@ namespace Network
             byte[] request = { 0xA1, 0x15, 0x02, 0x00, 0x00, 0xFF };    // search request
 
             UdpClient UDPclient = new UdpClient();
-            IPEndPoint ep = new IPEndPoint(IPAddress.Broadcast, PORT_NUMBER);
+            IPEndPoint ep = new IPEndPoint(SearchAddress, PORT_NUMBER);
             UDPclient.Send(request, request.Length, ep);
             // ReceiveTimeout applies to each Receive call separately, so the wait restarts after
             // every reply.

@@ -21,7 +21,7 @@ namespace CsControlsLib
         /// The status is supplied by the host, and this control only shows it.
         /// </summary>
         public static readonly DependencyProperty ConnectionStatusProperty =
-         DependencyProperty.Register("ConnectionStatus", typeof(eConnectionStatus), typeof(ConnectButton), new PropertyMetadata(null));
+         DependencyProperty.Register("ConnectionStatus", typeof(eConnectionStatus), typeof(ConnectButton), new PropertyMetadata(default(eConnectionStatus)));
 
         public ConnectButton()
         {

@@ -21,13 +21,13 @@ namespace CsControlsLib
         /// Port is a ushort, so any value from 0 to 65535 can be bound.
         /// </summary>
         public static readonly DependencyProperty PortProperty =
-          DependencyProperty.Register("Port", typeof(ushort), typeof(EthernetSettings), new PropertyMetadata(null));
+          DependencyProperty.Register("Port", typeof(ushort), typeof(EthernetSettings), new PropertyMetadata((ushort)0));
 
         public static readonly DependencyProperty ConnectionStatusProperty =
-          DependencyProperty.Register("ConnectionStatus", typeof(eConnectionStatus), typeof(EthernetSettings), new PropertyMetadata(null));
+          DependencyProperty.Register("ConnectionStatus", typeof(eConnectionStatus), typeof(EthernetSettings), new PropertyMetadata(default(eConnectionStatus)));
 
         public static readonly DependencyProperty IsVisibleProperty =
-          DependencyProperty.Register("IsVisible", typeof(bool), typeof(EthernetSettings), new PropertyMetadata(null));
+          DependencyProperty.Register("IsVisible", typeof(bool), typeof(EthernetSettings), new PropertyMetadata(false));
 
         /// <summary>
         /// The search action is provided by the host; this control only exposes it for a button to

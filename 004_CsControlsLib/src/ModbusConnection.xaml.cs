@@ -23,7 +23,7 @@ namespace CsControlsLib
            DependencyProperty.Register("SearchCommand", typeof(RelayCommand), typeof(ModbusConnection), new PropertyMetadata(null));
 
         public static readonly DependencyProperty ConnectionStatusProperty =
-          DependencyProperty.Register("ConnectionStatus", typeof(eConnectionStatus), typeof(ModbusConnection), new PropertyMetadata(null));
+          DependencyProperty.Register("ConnectionStatus", typeof(eConnectionStatus), typeof(ModbusConnection), new PropertyMetadata(default(eConnectionStatus)));
 
 
         /// <summary>
@@ -47,29 +47,29 @@ namespace CsControlsLib
           DependencyProperty.Register("IpAddressBytes", typeof(byte[]), typeof(ModbusConnection), new PropertyMetadata(null));
 
         public static readonly DependencyProperty PortProperty =
-          DependencyProperty.Register("Port", typeof(ushort), typeof(ModbusConnection), new PropertyMetadata(null));
+          DependencyProperty.Register("Port", typeof(ushort), typeof(ModbusConnection), new PropertyMetadata((ushort)0));
 
         /// <summary>
         /// The RTU and TCP flags are separate properties, and nothing in this file keeps them
         /// mutually exclusive.
         /// </summary>
         public static readonly DependencyProperty IsModbusRtuCheckedProperty =
-         DependencyProperty.Register("IsModbusRtuChecked", typeof(bool), typeof(ModbusConnection), new PropertyMetadata(null));
+         DependencyProperty.Register("IsModbusRtuChecked", typeof(bool), typeof(ModbusConnection), new PropertyMetadata(false));
 
         public static readonly DependencyProperty IsModbusTcpCheckedProperty =
-         DependencyProperty.Register("IsModbusTcpChecked", typeof(bool), typeof(ModbusConnection), new PropertyMetadata(null));
+         DependencyProperty.Register("IsModbusTcpChecked", typeof(bool), typeof(ModbusConnection), new PropertyMetadata(false));
 
         /// <summary>
         /// A host flag for falling back to default settings; this class does not read it.
         /// </summary>
         public static readonly DependencyProperty UseDefaultSettingsProperty =
-         DependencyProperty.Register("UseDefaultSettings", typeof(bool), typeof(ModbusConnection), new PropertyMetadata(null));
+         DependencyProperty.Register("UseDefaultSettings", typeof(bool), typeof(ModbusConnection), new PropertyMetadata(false));
 
         /// <summary>
         /// Lets the host disable the TCP option independently of which option is checked.
         /// </summary>
         public static readonly DependencyProperty IsModbusTcpEnabledProperty =
-         DependencyProperty.Register("IsModbusTcpEnabled", typeof(bool), typeof(ModbusConnection), new PropertyMetadata(null));
+         DependencyProperty.Register("IsModbusTcpEnabled", typeof(bool), typeof(ModbusConnection), new PropertyMetadata(false));
 
         public ModbusConnection()
         {

@@ -18,7 +18,7 @@ namespace CsControlsLib
         /// bindings to resolve.
         /// </summary>
         public static readonly DependencyProperty SelectedModbusIdProperty =
-          DependencyProperty.Register("SelectedModbusId", typeof(byte), typeof(ModbusID), new PropertyMetadata(null));
+          DependencyProperty.Register("SelectedModbusId", typeof(byte), typeof(ModbusID), new PropertyMetadata((byte)0));
 
         /// <summary>
         /// WPF bindings read and write the dependency property directly, bypassing this wrapper, so
@@ -31,7 +31,7 @@ namespace CsControlsLib
         }
 
         public static readonly DependencyProperty IsVisibleProperty =
-          DependencyProperty.Register("IsVisible", typeof(bool), typeof(ModbusID), new PropertyMetadata(null));
+          DependencyProperty.Register("IsVisible", typeof(bool), typeof(ModbusID), new PropertyMetadata(false));
 
         public bool IsVisible
         {

@@ -16,7 +16,7 @@ namespace CsControlsLib
         public static readonly DependencyProperty CaptionProperty =
               DependencyProperty.Register("Caption", typeof(string), typeof(OpenDirectoryDialog), new PropertyMetadata(null));
         public static readonly DependencyProperty CaptionWidthProperty =
-          DependencyProperty.Register("CaptionWidth", typeof(int), typeof(OpenDirectoryDialog), new PropertyMetadata(null));
+          DependencyProperty.Register("CaptionWidth", typeof(int), typeof(OpenDirectoryDialog), new PropertyMetadata(0));
         /// <summary>
         /// Raised only after SelectedDirectory holds the new path, so handlers can read it
         /// directly.

@@ -15,7 +15,7 @@ namespace CsControlsLib
         /// resolve them by name.
         /// </summary>
         public static readonly DependencyProperty IsVisibleProperty =
-         DependencyProperty.Register("IsVisible", typeof(bool), typeof(SerialPortSettings), new PropertyMetadata(null));
+         DependencyProperty.Register("IsVisible", typeof(bool), typeof(SerialPortSettings), new PropertyMetadata(false));
 
         /// <summary>
         /// The shared view model is passed in from outside; this control only exposes it for
@@ -25,7 +25,7 @@ namespace CsControlsLib
         DependencyProperty.Register("Settings", typeof(SerialPortSettingsViewModel), typeof(SerialPortSettings), new PropertyMetadata(null));
 
         public static readonly DependencyProperty IsDatabitsVisibleProperty =
-        DependencyProperty.Register("IsDatabitsVisible", typeof(bool), typeof(SerialPortSettings), new PropertyMetadata(null));
+        DependencyProperty.Register("IsDatabitsVisible", typeof(bool), typeof(SerialPortSettings), new PropertyMetadata(false));
 
 
         public SerialPortSettings()

@@ -50,6 +50,10 @@ namespace SensorData
         OC550,
         [Description("FL510")]
         FL510,
+        [Description("KM69")]
+        KM69,
+        [Description("KM 51")]
+        KM_51,
     }
 
     public enum eFamily
@@ -76,6 +80,7 @@ namespace SensorData
         STM32L151,
         STM32F103,
         STM32L431,
+        L451,
     }
 
     /// <summary>

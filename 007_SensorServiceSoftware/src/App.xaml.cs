@@ -29,6 +29,10 @@ namespace Sensor_Service_Software
 		/// whole startup.
 		/// </summary>
 		internal static Stopwatch StartUpStopWatch = new Stopwatch();
+		/// <summary>
+		/// The Branding.json read at start, for the main window.
+		/// </summary>
+		internal static Sensor.Branding Branding;
 
 		/// <summary>
 		/// Runs before the Startup event, so the splash screen appears before any window is built.
@@ -88,8 +92,8 @@ namespace Sensor_Service_Software
 		{
 			// Branding.json must sit next to the executable. This runs in the constructor, outside
 			// any catch, so a missing or malformed file stops startup.
-			var branding = JsonConvert.DeserializeObject<Sensor.Branding>(File.ReadAllText(
-				Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\Branding.json"));
+			var branding = Branding = JsonConvert.DeserializeObject<Sensor.Branding>(File.ReadAllText(
+				Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Branding.json")));
 
 			var viewModel = new DXSplashScreenViewModel
 			{

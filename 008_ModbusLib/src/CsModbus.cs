@@ -267,7 +267,7 @@ namespace ModbusLib
         {
         }
 
-        public CsModbus(SerialPort serialPort, byte slaveId = 1, SensorData.eMbWordOrder wordOrder = SensorData.eMbWordOrder.WO_MIRRORED)
+        public CsModbus(SerialPort serialPort, byte slaveId = 1, SensorData.eMbWordOrder wordOrder = SensorData.eMbWordOrder.CDAB)
         {
             // The serial constructors keep the port so Dispose can close it. The network
             // constructors leave SerialPort null.
@@ -276,7 +276,7 @@ namespace ModbusLib
             WordOrder = wordOrder;
         }
 
-        public CsModbus(SerialPort serialPort, System.Threading.Semaphore semaphore, int wait_time = 100, byte slaveId = 1, SensorData.eMbWordOrder wordOrder = SensorData.eMbWordOrder.WO_MIRRORED)
+        public CsModbus(SerialPort serialPort, System.Threading.Semaphore semaphore, int wait_time = 100, byte slaveId = 1, SensorData.eMbWordOrder wordOrder = SensorData.eMbWordOrder.CDAB)
         {
             // The secured variants share the given semaphore with other users of the same line,
             // and wait_time is passed to the serial wrapper.
@@ -285,13 +285,13 @@ namespace ModbusLib
             WordOrder = wordOrder;
         }
 
-        public CsModbus(string ipAddress, ushort port = 502, byte slaveId = 1, SensorData.eMbWordOrder wordOrder = SensorData.eMbWordOrder.WO_MIRRORED)
+        public CsModbus(string ipAddress, ushort port = 502, byte slaveId = 1, SensorData.eMbWordOrder wordOrder = SensorData.eMbWordOrder.CDAB)
         {
             Interface = new ModbusTCP(ipAddress, port, slaveId);
             WordOrder = wordOrder;
         }
 
-        public CsModbus(string ipAddress, System.Threading.Semaphore semaphore, ushort port = 502, byte slaveId = 1, SensorData.eMbWordOrder wordOrder = SensorData.eMbWordOrder.WO_MIRRORED)
+        public CsModbus(string ipAddress, System.Threading.Semaphore semaphore, ushort port = 502, byte slaveId = 1, SensorData.eMbWordOrder wordOrder = SensorData.eMbWordOrder.CDAB)
         {
             Interface = new ModbusTCP_Secured(ipAddress, port, semaphore, slaveId);
             WordOrder = wordOrder;
@@ -395,7 +395,7 @@ namespace ModbusLib
         {
             FLOAT_UNION _val = new FLOAT_UNION();
 
-            if (WordOrder == SensorData.eMbWordOrder.WO_MIRRORED)
+            if (WordOrder == SensorData.eMbWordOrder.CDAB)
             {
                 _val.ushortVal0 = dat[index++];
                 _val.ushortVal1 = dat[index++];
@@ -415,7 +415,7 @@ namespace ModbusLib
             FLOAT_UNION _val = new FLOAT_UNION();
 
             _val.floatVal = dat;
-            if (WordOrder == SensorData.eMbWordOrder.WO_MIRRORED)
+            if (WordOrder == SensorData.eMbWordOrder.CDAB)
             {
                 buf[index++] = _val.ushortVal0;
                 buf[index++] = _val.ushortVal1;
@@ -432,7 +432,7 @@ namespace ModbusLib
         {
             FLOAT_UNION _val = new FLOAT_UNION();
 
-            if (WordOrder == SensorData.eMbWordOrder.WO_MIRRORED)
+            if (WordOrder == SensorData.eMbWordOrder.CDAB)
             {
                 _val.ushortVal0 = dat[index++];
                 _val.ushortVal1 = dat[index++];
@@ -453,7 +453,7 @@ namespace ModbusLib
 
             _val.dwordVal = dat;
 
-            if (WordOrder == SensorData.eMbWordOrder.WO_MIRRORED)
+            if (WordOrder == SensorData.eMbWordOrder.CDAB)
             {
                 buf[index++] = _val.ushortVal0;
                 buf[index++] = _val.ushortVal1;
@@ -602,7 +602,7 @@ namespace ModbusLib
         {
             // The minor value is always padded to two digits. In mirrored order the major value is
             // the second register, so {5, 1} gives "1.05".
-            if (WordOrder == SensorData.eMbWordOrder.WO_MIRRORED)
+            if (WordOrder == SensorData.eMbWordOrder.CDAB)
                 return data[1].ToString() + "." + data[0].ToString("D2");
             else
                 return data[0].ToString() + "." + data[1].ToString("D2");
@@ -989,23 +989,23 @@ namespace ModbusLib
         /// <returns>the word order actually used</returns>
         public SensorData.eMbWordOrder getMbWordOrderAct()
         {
-            var WordOrderAct = SensorData.eMbWordOrder.WO_MIRRORED;  // DEFAULTMODBUSWORDORDER
+            var WordOrderAct = SensorData.eMbWordOrder.CDAB;  // DEFAULTMODBUSWORDORDER
 
             var regDat = Interface.ReadHoldingRegisters(MOD_ADR_MODBUS_MBWORDSWAPACT, 1);
 
             // Any value other than the two known orders falls back to mirrored, so an unreadable
             // register never yields an undefined enum.
-            if ((regDat[0] == (ushort)SensorData.eMbWordOrder.WO_NORMAL) || (regDat[0] == (ushort)SensorData.eMbWordOrder.WO_MIRRORED))
+            if ((regDat[0] == (ushort)SensorData.eMbWordOrder.ABCD) || (regDat[0] == (ushort)SensorData.eMbWordOrder.CDAB))
                 WordOrderAct = (SensorData.eMbWordOrder)regDat[0];
             return WordOrderAct;
         }
 
         public SensorData.eMbWordOrder getMbWordOrder()
         {
-            var _ret = SensorData.eMbWordOrder.WO_MIRRORED;
+            var _ret = SensorData.eMbWordOrder.CDAB;
 
             var _data = Interface.ReadHoldingRegisters(MOD_ADR_MODBUS_WORDORDER, 1);
-            if ((_data[0] == (ushort)(SensorData.eMbWordOrder.WO_NORMAL)) || (_data[0] == (ushort)(SensorData.eMbWordOrder.WO_MIRRORED)))
+            if ((_data[0] == (ushort)(SensorData.eMbWordOrder.ABCD)) || (_data[0] == (ushort)(SensorData.eMbWordOrder.CDAB)))
                 _ret = (SensorData.eMbWordOrder)_data[0];
             return _ret;
         }
@@ -1076,12 +1076,12 @@ namespace ModbusLib
         {
             switch (ch)
             {
-                case SensorData.eAnalogChannel.analogChannelCh1:
+                case SensorData.eAnalogChannel.Ch1:
                     // Channel 2 registers lie 100 above channel 1. The Ch2 low/high calibration
                     // constants do not follow this offset and are addressed directly.
                     return adr;
 
-                case SensorData.eAnalogChannel.analogChannelCh2:
+                case SensorData.eAnalogChannel.Ch2:
                     // For example, MOD_ADR_AnalogSetCalVal 62108 becomes 62208 for channel 2.
                     return (ushort)(adr + 100);
 
@@ -1109,10 +1109,10 @@ namespace ModbusLib
         {
             switch (ch)
             {
-                case SensorData.eAnalogChannel.analogChannelCh1:
+                case SensorData.eAnalogChannel.Ch1:
                     return getFloat(MOD_ADR_AnalogCalLowVal);
 
-                case SensorData.eAnalogChannel.analogChannelCh2:
+                case SensorData.eAnalogChannel.Ch2:
                     return getFloat(MOD_ADR_AnalogCalLowValCh2);
 
                 default:
@@ -1133,10 +1133,10 @@ namespace ModbusLib
         {
             switch (ch)
             {
-                case SensorData.eAnalogChannel.analogChannelCh1:
+                case SensorData.eAnalogChannel.Ch1:
                     return getFloat(MOD_ADR_AnalogCalHighVal);
 
-                case SensorData.eAnalogChannel.analogChannelCh2:
+                case SensorData.eAnalogChannel.Ch2:
                     return getFloat(MOD_ADR_AnalogCalHighValCh2);
 
                 default:
@@ -1148,11 +1148,11 @@ namespace ModbusLib
         {
             switch (ch)
             {
-                case SensorData.eAnalogChannel.analogChannelCh1:
+                case SensorData.eAnalogChannel.Ch1:
                     setSecureFloat(MOD_ADR_AnalogCalLowVal, current);
                     break;
 
-                case SensorData.eAnalogChannel.analogChannelCh2:
+                case SensorData.eAnalogChannel.Ch2:
                     setSecureFloat(MOD_ADR_AnalogCalLowValCh2, current);
                     break;
 
@@ -1165,11 +1165,11 @@ namespace ModbusLib
         {
             switch (ch)
             {
-                case SensorData.eAnalogChannel.analogChannelCh1:
+                case SensorData.eAnalogChannel.Ch1:
                     setSecureFloat(MOD_ADR_AnalogCalHighVal, current);
                     break;
 
-                case SensorData.eAnalogChannel.analogChannelCh2:
+                case SensorData.eAnalogChannel.Ch2:
                     setSecureFloat(MOD_ADR_AnalogCalHighValCh2, current);
                     break;
 
@@ -1972,7 +1972,7 @@ namespace ModbusLib
         /// <param name="state">Set relais ON=1, OFF=0</param>
         public void SetRelaisState(SensorData.RelaisState state)
         {
-            var data = new ushort[] { (state == SensorData.RelaisState.relaisOn) ? (ushort)0x0001 : (ushort)0x0000 };
+            var data = new ushort[] { (state == SensorData.RelaisState.close) ? (ushort)0x0001 : (ushort)0x0000 };
             Interface.WriteMultipleRegisters(MOD_ADR_RELAIS, data);
         }
 

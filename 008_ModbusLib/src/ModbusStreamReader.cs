@@ -29,7 +29,7 @@ namespace ModbusLib
 		{
 			FLOAT_UNION internalValues = new FLOAT_UNION();
 
-			if (_wordOrder == eMbWordOrder.eMB_LOWWORDFIRST)
+			if (_wordOrder == eMbWordOrder.CDAB)
 			{
 				internalValues.ushortVal0 = _buffer[_idx++];
 				internalValues.ushortVal1 = _buffer[_idx++];

@@ -24,7 +24,7 @@ namespace ModbusLib
 
 		public void Write32BitValue(FLOAT_UNION data)
 		{
-			if (_wordOrder == eMbWordOrder.eMB_LOWWORDFIRST)
+			if (_wordOrder == eMbWordOrder.CDAB)
 			{
 				Write(data.ushortVal0);
 				Write(data.ushortVal1);

@@ -5,7 +5,7 @@ using System;
 using ModbusLib;
 using OcModbusLib;
 
-using Sensor_Service_Software.Model.Converter;
+using Sensor_Service_Software.Converter;
 
 // Custom Helpers
 using CsControlsLib.Data;

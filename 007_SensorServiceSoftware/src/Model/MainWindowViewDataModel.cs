@@ -5,15 +5,12 @@ using System.Windows.Controls;
 
 using DevExpress.Xpf.Core;
 
-using Sensor_Service_Software.AppConfigs;
-using Sensor_Service_Software.Views;
-using Sensor_Service_Software.Views.Buses;
+using Sensor_Service_Software.View;
 using SensorData;
 
 // Custom Helpers
 using CsControlsLib.Data;
 using MvvmFoundation.Wpf;
-using Sensor_Service_Software.Model.Monitoring;
 
 namespace Sensor_Service_Software.Model
 {

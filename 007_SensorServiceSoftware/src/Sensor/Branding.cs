@@ -1,7 +1,7 @@
-using CsControlsLib.Properties;
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using SensorData;
 using Utilities;
 using static Utilities.ExceptionHandler;
 using static Utilities.Constants;

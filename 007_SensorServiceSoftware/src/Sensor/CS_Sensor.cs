@@ -41,7 +41,7 @@ namespace Sensor_Service_Software.Sensor
         public CS_Sensor(  CsModbus modbus,
                                     SensorConfiguration configuration,
                                     ValueUnitSetting valueUnitSetting,
-                                    byte slaveId = 1, eMbWordOrder wordOrder = eMbWordOrder.CS_MB_MSB_FIRST)
+                                    byte slaveId = 1, eMbWordOrder wordOrder = eMbWordOrder.ABCD)
         {
             Modbus = modbus;
             setConfiguration(configuration,valueUnitSetting);
@@ -54,7 +54,7 @@ namespace Sensor_Service_Software.Sensor
                                     SensorConfiguration configuration,
                                     ValueUnitSetting valueUnitSetting,
                                     ushort port = 502,
-                                    byte slaveId = 1, eMbWordOrder wordOrder = eMbWordOrder.CS_MB_MSB_FIRST)
+                                    byte slaveId = 1, eMbWordOrder wordOrder = eMbWordOrder.ABCD)
         {
             Modbus = modbus;
             setConfiguration(configuration,valueUnitSetting);

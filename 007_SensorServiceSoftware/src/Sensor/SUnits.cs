@@ -1,4 +1,4 @@
-using CsControlsLib.ViewModels;
+using CsControlsLib.ViewModel;
 using MvvmFoundation.Wpf;
 using SensorData;
 using System;

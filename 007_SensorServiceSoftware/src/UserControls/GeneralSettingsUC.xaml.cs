@@ -1,8 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using CsControlsLib.Helpers;
 using SensorData;
-using Sensor_Service_Software.ViewModels;
+using Sensor_Service_Software.ViewModel;
 using Sensor_Service_Software.UserControls.ViewModel;
 
 namespace Sensor_Service_Software.UserControls

@@ -62,11 +62,11 @@ namespace Sensor_Service_Software.ViewModel
                 }
 
             }
-            else if (SensorType.GetCpuType(SensorFactoryData.CodeSignature) == eCpuType.L151)
+            else if (SensorType.GetCpuType(SensorFactoryData.CodeSignature) == eCpuType.STM32L151)
             {
                 SensUp = new FirmwareUploadSerialL151(_sensor, _sensor.SerialPort, UploadSettings);
             }
-            else if (SensorType.GetCpuType(SensorFactoryData.CodeSignature) == eCpuType.L431)
+            else if (SensorType.GetCpuType(SensorFactoryData.CodeSignature) == eCpuType.STM32L431)
             {
                 SensUp = new FirmwareUploadSerial(_sensor, _sensor.SerialPort, UploadSettings);
             }
@@ -224,25 +224,25 @@ namespace Sensor_Service_Software.ViewModel
             if (type == eCpuType.L451)
             {
                 Settings.Baudrate = 115200;
-                Settings.WordOrder = eMbWordOrder.HILO;
+                Settings.WordOrder = eMbWordOrder.ABCD;
                 Settings.Pagesize = 2048;
                 Settings.StartPage = 4;
                 Settings.ExternalFlashBlocksize = 64 * 1024;
                 Settings.HeaderOffset = 312;
             }
-            else if (type == eCpuType.L151)
+            else if (type == eCpuType.STM32L151)
             {
                 Settings.Baudrate = 0;
-                Settings.WordOrder = eMbWordOrder.HILO;
+                Settings.WordOrder = eMbWordOrder.ABCD;
                 Settings.Pagesize = 0;
                 Settings.StartPage = 0;
                 Settings.ExternalFlashBlocksize = 0;
                 Settings.HeaderOffset = 252;
             }
-            else if (type == eCpuType.L431)
+            else if (type == eCpuType.STM32L431)
             {
                 Settings.Baudrate = 115200;
-                Settings.WordOrder = eMbWordOrder.HILO;
+                Settings.WordOrder = eMbWordOrder.ABCD;
                 Settings.Pagesize = 2048;
                 Settings.StartPage = 32;
                 Settings.ExternalFlashBlocksize = 64 * 1024;

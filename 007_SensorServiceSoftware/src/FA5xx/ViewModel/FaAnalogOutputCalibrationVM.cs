@@ -1,4 +1,3 @@
-using DevExpress.Mvvm.Native;
 using GalleVex;
 using MvvmFoundation.Wpf;
 using SensorData;
@@ -42,7 +41,7 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
             set { _AnalogCalibrationState = value; RaisePropertyChanged("AnalogCalibrationVersion"); }
         }
 
-        private eAnalogChannel _SelectedChannel = eAnalogChannel.Analog1;
+        private eAnalogChannel _SelectedChannel = eAnalogChannel.Ch1;
         public eAnalogChannel SelectedChannel
         {
             get { return _SelectedChannel; }
@@ -167,7 +166,7 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
                         {
                             _sensor.Modbus.AnalogCalValLowSet(_SelectedChannel, Channel.CurrentLowIs);
                             _sensor.Modbus.AnalogCalValHighSet(_SelectedChannel, Channel.CurrentHighIs);
-                            _sensor.Modbus.AnalogCalSet(AnalogCalState.eCalibrationOff);
+                            _sensor.Modbus.AnalogCalSet(AnalogCalState.ANRESET);
                             break;
                         }
                     case eAnalogCalibrationVersion.New:
@@ -253,7 +252,7 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
                 switch(AnalogCalibrationVersion)
                 {
                     case eAnalogCalibrationVersion.Old:
-                        _sensor.Modbus.AnalogCalSet(AnalogCalState.eSetCalibrationLow);
+                        _sensor.Modbus.AnalogCalSet(AnalogCalState.ANACALLOW);
                         break;
                     case eAnalogCalibrationVersion.New:
                         _sensor.Modbus.SetAnalogCalCurrent(_SelectedChannel, Channel.CurrentLow);
@@ -291,7 +290,7 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
                 switch(AnalogCalibrationVersion)
                 {
                     case eAnalogCalibrationVersion.Old:
-                        _sensor.Modbus.AnalogCalSet(AnalogCalState.eSetCalibrationHigh);
+                        _sensor.Modbus.AnalogCalSet(AnalogCalState.ANACALHIGH);
                         break;
                     case eAnalogCalibrationVersion.New:
                         _sensor.Modbus.SetAnalogCalCurrent(_SelectedChannel, Channel.CurrentHigh);
@@ -379,14 +378,14 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
         /// </summary>
         void get4_20()
         {
-            AnaSetDat pSetField = _sensor.Modbus.getAnaSettings(SensorData.eAnalogChannel.Analog1);
+            AnaSetDat pSetField = _sensor.Modbus.getAnaSettings(SensorData.eAnalogChannel.Ch1);
             this.Analog_20ValSetIndex = pSetField.Index;
             this.ErrorIdx = (eAnalogError)pSetField.ErrorIndex;
             this.Analog4mA = pSetField.ScaleLow;
             this.Analog20mA = pSetField.ScaleHigh;
             if (this.AnalogCh2Enabled)
             { // analog channel 2 get
-                pSetField = _sensor.Modbus.getAnaSettings(SensorData.eAnalogChannel.Analog2);
+                pSetField = _sensor.Modbus.getAnaSettings(SensorData.eAnalogChannel.Ch2);
                 this.Analog_20ValCh2SetIndex = pSetField.Index;
                 this.ErrorIdx = (eAnalogError)pSetField.ErrorIndex;
                 this.Analog4mACh2 = pSetField.ScaleLow;
@@ -428,14 +427,14 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
             pSetField.ErrorIndex = (int)ErrorIdx;
             pSetField.ScaleLow = System.Convert.ToSingle(Analog4mA);
             pSetField.ScaleHigh = System.Convert.ToSingle(Analog20mA);
-            this._sensor.Modbus.setAnaSettings(SensorData.eAnalogChannel.Analog1, pSetField);
+            this._sensor.Modbus.setAnaSettings(SensorData.eAnalogChannel.Ch1, pSetField);
             if (this.AnalogCh2Enabled)
             { // analog channel 2 set
                 pSetField.Index = (ushort)Analog_20ValCh2SetIndex;
                 pSetField.ErrorIndex = (int)ErrorIdx;
                 pSetField.ScaleLow = System.Convert.ToSingle(Analog4mACh2);
                 pSetField.ScaleHigh = System.Convert.ToSingle(Analog20mACh2);
-                this._sensor.Modbus.setAnaSettings(SensorData.eAnalogChannel.Analog2, pSetField);
+                this._sensor.Modbus.setAnaSettings(SensorData.eAnalogChannel.Ch2, pSetField);
             }
         }
     }

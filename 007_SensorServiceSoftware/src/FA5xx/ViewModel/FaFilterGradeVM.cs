@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using DevExpress.Mvvm.Native;
 using GalleVex;
 using MvvmFoundation.Wpf;
 using Utilities;

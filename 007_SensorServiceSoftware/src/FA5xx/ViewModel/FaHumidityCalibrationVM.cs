@@ -24,6 +24,10 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
     /// </summary>
     public class FaHumidityCalibrationVM : FaBaseVM
     {
+        /// <summary>
+        /// Relative humidity values of the table rows, gathered by the grid's AvgRelHum summary.
+        /// </summary>
+        public static List<float> avgHumidityList = new List<float>();
         private int _ValuesCount;
         private RelayCommand _SetCalibrationValuesCommand;
         private RelayCommand _GetCalibrationValuesCommand;

@@ -1,11 +1,8 @@
 using System;
-using CsControlsLib.Commands;
-using DevExpress.Mvvm.Native;
 using Utilities;
 using MvvmFoundation.Wpf;
 using System.Threading;
 using GalleVex;
-using Sensor_Service_Software.Base;
 
 namespace Sensor_Service_Software.FA5xx.ViewModel
 {

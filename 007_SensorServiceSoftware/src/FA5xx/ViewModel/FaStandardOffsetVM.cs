@@ -1,6 +1,5 @@
 using GalleVex;
 using MvvmFoundation.Wpf;
-using Sensor_Service_Software.Base;
 using System;
 using Utilities;
 

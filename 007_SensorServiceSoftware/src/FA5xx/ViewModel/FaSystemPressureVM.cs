@@ -1,8 +1,5 @@
-using CsControlsLib.Commands;
-using DevExpress.Mvvm.Native;
 using GalleVex;
 using MvvmFoundation.Wpf;
-using Sensor_Service_Software.Base;
 using Sensor_Service_Software.FA5xx.UserControls;
 using System;
 using System.Windows;

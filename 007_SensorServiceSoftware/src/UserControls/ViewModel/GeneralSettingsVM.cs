@@ -1,5 +1,5 @@
 using System;
-using CsControlsLib.ViewModels;
+using CsControlsLib.ViewModel;
 using ModbusLib;
 using MvvmFoundation.Wpf;
 using static Utilities.ExceptionHandler;
