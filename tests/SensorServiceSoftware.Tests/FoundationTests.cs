@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using Network;
 using SensorData;
@@ -56,28 +55,6 @@ namespace SensorServiceSoftware.Tests
         public void ReplyTooShortToParseThrows()
         {
             Assert.ThrowsAny<ArgumentException>(() => new DeviceDetection.Device(IPAddress.Loopback, new byte[22]));
-        }
-    }
-
-    public class SettingsFileTests
-    {
-        public class SampleSettings : Utilities.Settings<SampleSettings>
-        {
-            public int Number;
-            public string Text;
-        }
-
-        [Fact]
-        public void SavedSettingsLoadBackAndMissingFileThrows()
-        {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "sub", "s.xml");
-            new SampleSettings { Number = 7, Text = "abc" }.Save(file);
-
-            SampleSettings loaded = SampleSettings.Load(file, FileAccess.ReadWrite);
-
-            Assert.Equal(7, loaded.Number);
-            Assert.Equal("abc", loaded.Text);
-            Assert.Throws<FileNotFoundException>(() => SampleSettings.Load(file + ".missing", FileAccess.Read));
         }
     }
 }

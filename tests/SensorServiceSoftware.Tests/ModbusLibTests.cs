@@ -49,7 +49,6 @@ namespace SensorServiceSoftware.Tests
             Assert.Equal("1.12", modbus.getSwVersion());
             Assert.Equal(ProductionDate, modbus.getProductionDate());
             Assert.Equal(45.2f, modbus.getFloat(1004));
-            Assert.Equal(0x704D5241u, modbus.GetCodeSignature());
 
             modbus.setU32(CsModbus.MOD_ADR_ETH_MBTCPPort, 0x12345678);
             bool highFirst = order == eMbWordOrder.ABCD;
@@ -102,6 +101,7 @@ namespace SensorServiceSoftware.Tests
             Assert.Equal("QualaNo", sensor.ReadString(0xFFFC, 4));
             Assert.Equal(sensor.ReadU32(CsModbus.MOD_ADR_SERIAL), (uint)(sensor.Registers[CsModbus.MOD_ADR_FACTORY] | sensor.Registers[CsModbus.MOD_ADR_FACTORY + 1] << 16));
             Assert.Equal(eMbWordOrder.CDAB, modbus.WordOrder);
+            Assert.Equal(0x704D5241u, modbus.GetCodeSignature());
             Assert.Equal("Hall 3", modbus.GetLocation());
             Assert.Equal(21.5f, modbus.getFloat(1000));
         }
@@ -125,21 +125,20 @@ namespace SensorServiceSoftware.Tests
         }
 
         [Fact]
-        public void SecuredVariantsShareOneSemaphoreAndFreeItAfterATimeout()
+        public async Task SecuredVariantsShareOneSemaphoreAndFreeItAfterATimeout()
         {
             using var sensor = new StandInSensor();
-            var semaphore = new Semaphore(1, 1);
+            using var semaphore = new Semaphore(1, 1);
             using var tcp = new CsModbus("127.0.0.1", semaphore, (ushort)sensor.StartTcp());
             using var rtu = new CsModbus(new SerialPort(sensor.StartRtu(), 19200), semaphore, 0);
             tcp.Connect(false);
             rtu.Connect(false);
 
             semaphore.WaitOne();
-            var reads = new[] { Task.Run(() => tcp.getU32(0)), Task.Run(() => rtu.getU32(0)) };
-            Assert.False(Task.WaitAll(reads, 300));
+            var reads = Task.WhenAll(Task.Run(() => tcp.getU32(0)), Task.Run(() => rtu.getU32(0)));
+            Assert.NotSame(reads, await Task.WhenAny(reads, Task.Delay(300)));
             semaphore.Release();
-            Assert.True(Task.WaitAll(reads, 5000));
-            Assert.All(reads, r => Assert.Equal(21050123u, r.Result));
+            Assert.Equal(new[] { 21050123u, 21050123u }, await reads.WaitAsync(TimeSpan.FromSeconds(5)));
 
             tcp.Interface.SetReadTimeout(200);
             rtu.Interface.SetReadTimeout(200);

@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Ports;
+using Firmware;
+using ModbusLib;
+using SensorData;
+using SensorStandIn;
+using Xunit;
+
+namespace SensorServiceSoftware.Tests
+{
+    public class FirmwareTests : IDisposable
+    {
+        private const uint Signature = 0x704D5241; // the stand-in's FA510 code signature
+        private readonly string _path = Path.Combine(Path.GetTempPath(), "fw_" + Guid.NewGuid().ToString("N") + ".bin");
+        private readonly byte[] _image;
+
+        // The L431 layout of SensorUpdateVM, with small made-up pages for the serial upload.
+        private static FirmwareUploadSettings Settings() => new FirmwareUploadSettings
+        {
+            Baudrate = 115200, WordOrder = eMbWordOrder.ABCD, Pagesize = 256, StartPage = 4,
+            ExternalFlashBlocksize = 64 * 1024, HeaderOffset = 128
+        };
+
+        public FirmwareTests()
+        {
+            // 700-byte image: header at 128 (length, crc, signature, version 3.10, pack date, names),
+            // the crc field chosen so that the file's 32-bit word sum is zero.
+            _image = new byte[700];
+            for (int i = 0; i < _image.Length; i++) _image[i] = (byte)(i * 7 + 3);
+            Array.Clear(_image, 128, 116);
+            BitConverter.GetBytes((uint)_image.Length).CopyTo(_image, 128);
+            BitConverter.GetBytes(Signature).CopyTo(_image, 136);
+            BitConverter.GetBytes(0x0003000Au).CopyTo(_image, 140);
+            BitConverter.GetBytes(86400u).CopyTo(_image, 144);
+            "FA5xx App"u8.ToArray().CopyTo(_image, 148);
+            uint sum = 0;
+            for (int i = 0; i < _image.Length; i += 4) sum += BitConverter.ToUInt32(_image, i);
+            BitConverter.GetBytes(0u - sum).CopyTo(_image, 132);
+            File.WriteAllBytes(_path, _image);
+        }
+
+        public void Dispose() => File.Delete(_path);
+
+        private ushort Word(int index) => (ushort)(_image[index] << 8 | _image[index + 1]);
+
+        [Fact]
+        public void ProgramFileReadsHeaderAndCheckFirmwareMatchesSignature()
+        {
+            var program = new ProgramFile();
+            program.Read(_path, 128);
+            Assert.Equal(Signature, program.Header.CodeSignature);
+            Assert.Equal("3.10", program.Header.CodeVersionString);
+            Assert.Equal("FA5xx App", program.Header.ProjectName);
+            Assert.Equal(new DateTime(1970, 1, 2), program.Header.PackDateW);
+
+            var upload = new FirmwareUploadEthernet(null, Settings());
+            upload.CheckFirmware(_path, Signature);
+            Assert.Throws<InvalidFlashFileException>(() => upload.CheckFirmware(_path, 0x71482220));
+
+            _image[600] ^= 1;
+            File.WriteAllBytes(_path, _image);
+            Assert.Contains("crc", Assert.Throws<InvalidFlashFileException>(() => program.Read(_path, 128)).Message);
+        }
+
+        private static List<object> Watch(FirmwareUpload upload, List<int> progress, List<int> sectors)
+        {
+            var results = new List<object>();
+            upload.ReportUploadProgress += progress.Add;
+            upload.ReportUpdateSectorPos += sectors.Add;
+            upload.ReportUploadResult += res => results.Add(res);
+            upload.ReportUpdateException += ex => results.Add(ex);
+            return results;
+        }
+
+        [Fact]
+        public void EthernetUploadErasesAndWritesExternalFlash()
+        {
+            using var sensor = new StandInSensor();
+            using var modbus = new CsModbus("127.0.0.1", (ushort)sensor.StartTcp());
+            modbus.Connect(false);
+            var upload = new FirmwareUploadEthernet(modbus, Settings());
+            var progress = new List<int>();
+            var sectors = new List<int>();
+            var results = Watch(upload, progress, sectors);
+
+            upload.Upload(_path);
+
+            Assert.Equal(new object[] { true }, results);
+            // 700 bytes go out in three 240-byte blocks (the last padded); one 64 KiB erase at 0.
+            Assert.Equal(new[] { 0, 240, 480 }, sectors);
+            Assert.True(progress[^1] >= 50);
+            Assert.Equal(0u, sensor.ReadU32(3498));
+            Assert.Equal(480u, sensor.ReadU32(3500));
+            Assert.Equal(Word(480), sensor.Registers[3502]);
+            Assert.Equal(0, sensor.Registers[3502 + 119]);
+        }
+
+        [Fact]
+        public void SerialUploadWritesPagesOverRtu()
+        {
+            using var sensor = new StandInSensor();
+            var port = new SerialPort(sensor.StartRtu(), 19200);
+            using var modbus = new CsModbus(port, 1);
+            modbus.Connect(false);
+            var upload = new FirmwareUploadSerial(modbus, port, Settings());
+            var progress = new List<int>();
+            var sectors = new List<int>();
+            var results = Watch(upload, progress, sectors);
+            // The bootloader answers high word first (settings' ABCD): the register memory holds
+            // its code signature that way.
+            sensor.SetWordOrder(StandInSensor.ABCD);
+            sensor.WriteU32(65000, Signature);
+
+            upload.Upload(_path);
+
+            Assert.Equal(new object[] { true }, results);
+            // Pages 4 and 5 in full, then page 6 with the last 188 bytes; erase of 3 pages from
+            // byte address 4 * 256.
+            Assert.Equal(new[] { 3, 4, 5 }, sectors);
+            Assert.True(progress[^1] >= 100);
+            Assert.Equal(new ushort[] { 1024, 3 }, sensor.Registers[61000..61002]);
+            Assert.Equal(6, sensor.Registers[61010]);
+            Assert.Equal(6, sensor.Registers[61030]);
+            // The last page goes out as 123 registers, then 5 (all padding) over the first 5.
+            Assert.Equal(Word(512 + 10), sensor.Registers[61025]);
+            Assert.Equal(0, sensor.Registers[61020]);
+            Assert.True(port.IsOpen && port.BaudRate == 19200);
+        }
+    }
+}
