@@ -1573,9 +1573,8 @@ namespace ModbusLib
             var sw = new ModbusStreamWriter(WordOrder);
             sw.Write(set.Id);
             sw.Write(set.Port);
-            // The word order goes into the upper 16 bits of the third value. GetModbusTcpSettings
-            // keeps only the low 16 bits of that value when reading.
-            sw.Write((uint)set.WordOrder << 16);
+            // The word order is the third value; GetModbusTcpSettings keeps its low 16 bits.
+            sw.Write((uint)set.WordOrder);
             sw.Write(set.SocketTimeout);
             Interface.WriteMultipleRegisters(MOD_ADR_ETH_MBTCPUI, sw.GetBuffer());
         }

@@ -38,6 +38,7 @@ namespace SensorStandIn
         [DllImport("libc", SetLastError = true)] private static extern int close(int fd);
 
         private int _master;
+        private volatile bool _disposed;
 
         public PseudoTerminal()
         {
@@ -63,23 +64,23 @@ namespace SensorStandIn
 
         /// <summary>
         /// Waits up to timeoutMs for bytes. Returns their count, 0 when none came (also while no
-        /// SerialPort has the slave open), or -1 once disposed.
+        /// SerialPort has the slave open), or -1 once disposed. Only the reading thread closes the
+        /// descriptor, so its number is never used again after another file got it.
         /// </summary>
         public int Read(byte[] buffer, int timeoutMs)
         {
-            int fd = _master;
-            if (fd < 0)
-                return -1;
-            var fds = new[] { new PollFd { Fd = fd, Events = POLLIN } };
+            if (_disposed)
+                return Close();
+            var fds = new[] { new PollFd { Fd = _master, Events = POLLIN } };
             int r = poll(fds, (UIntPtr)1, timeoutMs);
+            if (_disposed)
+                return Close();
             if (r <= 0)
-                return _master < 0 ? -1 : 0;
-            long n = (long)read(fd, buffer, (UIntPtr)buffer.Length);
+                return 0;
+            long n = (long)read(_master, buffer, (UIntPtr)buffer.Length);
             if (n > 0)
                 return (int)n;
             int errno = Marshal.GetLastWin32Error();
-            if (_master < 0)
-                return -1;
             if (n < 0 && errno != EIO && errno != EINTR && errno != EAGAIN)
                 throw new IOException("read from pseudo-terminal failed: " + errno);
             // EIO: no process has the slave open; wait for one.
@@ -100,12 +101,18 @@ namespace SensorStandIn
             }
         }
 
+        private int Close()
+        {
+            if (_master >= 0)
+                close(_master);
+            _master = -1;
+            return -1;
+        }
+
+        /// <summary>The reading thread closes the pseudo-terminal on its next turn.</summary>
         public void Dispose()
         {
-            int fd = _master;
-            _master = -1;
-            if (fd >= 0)
-                close(fd);
+            _disposed = true;
         }
     }
 }

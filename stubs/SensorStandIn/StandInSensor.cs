@@ -116,7 +116,9 @@ namespace SensorStandIn
                     r.Dispose();
                 _resources.Clear();
             }
-            foreach (var t in _threads)
+            Thread[] threads;
+            lock (_threads) threads = _threads.ToArray();
+            foreach (var t in threads)
                 t.Join(2000);
         }
 

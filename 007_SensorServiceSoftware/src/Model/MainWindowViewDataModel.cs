@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Net;
 using System.Windows.Controls;
 
 using DevExpress.Xpf.Core;
 
 using Sensor_Service_Software.View;
 using SensorData;
+using ModbusLib;
+using Network.ViewModel;
 
 // Custom Helpers
 using CsControlsLib.Data;
@@ -383,5 +386,144 @@ namespace Sensor_Service_Software.Model
 
         public UserControl ServiceUC { get => _ServiceUC; set { _ServiceUC = value; RaisePropertyChanged("ServiceUC"); } }
         public UserControl SettingsUC { get => _SettingsUC; set { _SettingsUC = value; RaisePropertyChanged("SettingsUC"); } }
+
+
+
+        // Each group of settings is read from and written to the sensor with the calls CsModbus offers for it.
+
+        public void GetRs485(CsModbus modbus) => ModbusSerialSettings.Set(modbus.getRs485());
+
+        public void SetRs485(CsModbus modbus) => modbus.setRs485(ModbusSerialSettings.Get());
+
+        /// <summary>
+        /// The value index of each channel is a position in AnalogOutputValues, where 0 is "Disabled".
+        /// </summary>
+        public void GetAnalogOutputs(CsModbus modbus)
+        {
+            AnaSetDat ch1 = modbus.getAnaSettings(eAnalogChannel.Ch1);
+            AnalogValueSetIndex_Ch1 = ch1.Index;
+            ErrorIndex = (eAnalogError)ch1.ErrorIndex;
+            Analog_4mA_Ch1 = ch1.ScaleLow;
+            Analog_20mA_Ch1 = ch1.ScaleHigh;
+            if (IsAnalogCh2Enabled)
+            {
+                AnaSetDat ch2 = modbus.getAnaSettings(eAnalogChannel.Ch2);
+                AnalogValueSetIndex_Ch2 = ch2.Index;
+                Analog_4mA_Ch2 = ch2.ScaleLow;
+                Analog_20mA_Ch2 = ch2.ScaleHigh;
+            }
+        }
+
+        public void SetAnalogOutputs(CsModbus modbus)
+        {
+            modbus.setAnaSettings(eAnalogChannel.Ch1, new AnaSetDat { Index = AnalogValueSetIndex_Ch1, ErrorIndex = (int)ErrorIndex, ScaleLow = Analog_4mA_Ch1, ScaleHigh = Analog_20mA_Ch1 });
+            if (IsAnalogCh2Enabled)
+                modbus.setAnaSettings(eAnalogChannel.Ch2, new AnaSetDat { Index = AnalogValueSetIndex_Ch2, ErrorIndex = (int)ErrorIndex, ScaleLow = Analog_4mA_Ch2, ScaleHigh = Analog_20mA_Ch2 });
+        }
+
+        public void GetAlarms(CsModbus modbus)
+        {
+            AlarmSet ch1 = modbus.GetAlarmSet(CsModbus.eAlarmChannel.Ch1);
+            IsAlarmEnabled = ch1.Enable;
+            AlarmValueIndex = ch1.ValIdx;
+            AlarmLimitIndex = ch1.Lim;
+            AlarmValue = ch1.Value;
+            AlarmHysterese = ch1.Hyst;
+            if (IsAlarmCh2Enabled)
+            {
+                AlarmSet ch2 = modbus.GetAlarmSet(CsModbus.eAlarmChannel.Ch2);
+                AlarmCh2Enabled = ch2.Enable;
+                AlarmCh2ValueIndex = ch2.ValIdx;
+                AlarmCh2LimitIndex = ch2.Lim;
+                AlarmCh2Value = ch2.Value;
+                AlarmCh2Hysterese = ch2.Hyst;
+            }
+        }
+
+        public void SetAlarms(CsModbus modbus)
+        {
+            modbus.SetAlarmSet(CsModbus.eAlarmChannel.Ch1, new AlarmSet { Enable = IsAlarmEnabled, ValIdx = (ushort)AlarmValueIndex, Lim = (ushort)AlarmLimitIndex, Value = AlarmValue, Hyst = AlarmHysterese });
+            if (IsAlarmCh2Enabled)
+                modbus.SetAlarmSet(CsModbus.eAlarmChannel.Ch2, new AlarmSet { Enable = AlarmCh2Enabled, ValIdx = (ushort)AlarmCh2ValueIndex, Lim = (ushort)AlarmCh2LimitIndex, Value = AlarmCh2Value, Hyst = AlarmCh2Hysterese });
+        }
+
+        /// <summary>
+        /// The bus values are rows of BusValue over the sensor's M-Bus value list; a row's unit is
+        /// stored as its index in SSUnits.
+        /// </summary>
+        public void GetMBus(CsModbus modbus, List<ValUnit> mBusValues)
+        {
+            MBusDat dat = modbus.GetMBusSet();
+            MBusDat.PrimAddr = dat.PrimAdr;
+            MBusDat.ID = dat.Id;
+            MBusDat.Medium = dat.Medium;
+            MBusDat.Br_index = dat.Baudrate;
+            MBusDat.Mfc = dat.Mfc;
+            var list = new ObservableCollection<BusValue>();
+            foreach (MBusVal val in modbus.GetMBusValSet())
+                list.Add(new BusValue((int)val.valueIdx, (int)val.unitIdx, mBusValues) { SequenceNumber = list.Count + 1 });
+            MBusValueList = list;
+        }
+
+        public void SetMBus(CsModbus modbus)
+        {
+            modbus.SetMBusSet(new MBusDat { PrimAdr = MBusDat.PrimAddr, Id = MBusDat.ID, Medium = MBusDat.Medium, Baudrate = MBusDat.Br_index, Mfc = MBusDat.Mfc });
+            var list = new List<MBusVal>();
+            foreach (BusValue val in MBusValueList)
+                list.Add(new MBusVal((uint)val.ValueNameList.IndexOf(val.SelectedValue), SSUnits.getUnitIndex(val.SelectedUnit)));
+            modbus.SetMBusValSet(list);
+        }
+
+        public void GetEthernet(CsModbus modbus)
+        {
+            EthernetData = ToEthernetData(modbus.GetIpSettings());
+            EthernetData.HostName = modbus.GetHostName();
+            EthernetDataActual = ToEthernetData(modbus.GetIpSettingsActual());
+            ModbusTcpData.Set(modbus.GetModbusTcpSettings());
+            WordOrderMBTCPSelItem = ModbusTcpData.WordOder.ToString();
+        }
+
+        private static EthernetData ToEthernetData(IpSettings set) => new EthernetData
+        {
+            IsDHCPEnabled = set.Dhcp,
+            Mac = new MacAddressVM(set.MacAddress),
+            IpAddress = new IpAddressVM(set.IpAddress),
+            Mask = new IpAddressVM(set.SubnetMask),
+            Gateway = new IpAddressVM(set.StdGateway),
+            Dns = new IpAddressVM(set.DnsServer),
+        };
+
+        public void SetEthernet(CsModbus modbus)
+        {
+            modbus.SetIpSettings(new IpSettings
+            {
+                Dhcp = EthernetData.IsDHCPEnabled,
+                IpAddress = IPAddress.Parse(EthernetData.IpAddress.AddressString),
+                SubnetMask = IPAddress.Parse(EthernetData.Mask.AddressString),
+                StdGateway = IPAddress.Parse(EthernetData.Gateway.AddressString),
+                DnsServer = IPAddress.Parse(EthernetData.Dns.AddressString),
+            });
+            modbus.SetHostName(EthernetData.HostName);
+        }
+
+        public void SetModbusTcp(CsModbus modbus)
+        {
+            ModbusTcpData.WordOder = (eMbWordOrder)Enum.Parse(typeof(eMbWordOrder), WordOrderMBTCPSelItem);
+            modbus.SetModbusTcpSettings(ModbusTcpData.GetSettings());
+        }
+
+        public void GetDisplay(CsModbus modbus)
+        {
+            DisplaySet set = modbus.GetDispSet();
+            BlBrightness = set.BlValue;
+            LCDRotate = set.Rotate;
+            LCDDim = set.DimEnable;
+            LCDTimeOut = set.DimTimeout;
+        }
+
+        public void SetDisplay(CsModbus modbus)
+        {
+            modbus.SetDispSet(new DisplaySet { BlValue = (ushort)BlBrightness, Rotate = LCDRotate, DimEnable = LCDDim, DimTimeout = (ushort)LCDTimeOut });
+        }
     }
 }

@@ -17,7 +17,7 @@ namespace Sensor_Service_Software.DeviceSpecific.ViewModel
         {
             // Properties of the branch not taken stay null, so a view bound to them must cope with
             // null panels.
-            if (codeSignature != SensorType.GetCodeSignature(eType.KM69))
+            if (SensorType.GetType(codeSignature) != eType.KM69)
             {
                 var kmModbus = new KmModbus(modbus);
 

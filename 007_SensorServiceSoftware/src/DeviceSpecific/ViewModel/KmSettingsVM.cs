@@ -17,7 +17,7 @@ namespace Sensor_Service_Software.DeviceSpecific.ViewModel
 
             // Non-KM69 devices get user offsets; KM69 gets the FA pressure and one-point settings.
             // Properties of the other branch stay null.
-            if (codeSignature != SensorType.GetCodeSignature(eType.KM69))
+            if (SensorType.GetType(codeSignature) != eType.KM69)
             {
                 var kmModbus = new KmModbus(modbus);
 

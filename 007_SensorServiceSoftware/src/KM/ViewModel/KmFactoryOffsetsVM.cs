@@ -18,7 +18,7 @@ namespace Sensor_Service_Software.KM.ViewModel
             Offsets.Add(new ValueOffsetDataVM() { Name = "Pressure", Register = ADR_PRESSURE_FACTORY_OFFSET, Unit = "hPa" });
             // The humidity row is added only for KM_51. Other types show temperature and pressure
             // only.
-            if (codeSignature == SensorType.GetCodeSignature(eType.KM_51))
+            if (SensorType.GetType(codeSignature) == eType.KM_51)
             {
                 Offsets.Add(new ValueOffsetDataVM() { Name = "Humidity", Register = ADR_HUMIDITY_FACTORY_OFFSET, Unit = "%" });
             }

@@ -17,7 +17,7 @@ namespace Sensor_Service_Software.KM.ViewModel
             Offsets.Add(new ValueOffsetDataVM() { Name = "Temperature", Register = ADR_TEMPERTURE_USER_OFFSET, Unit = "K" });
             Offsets.Add(new ValueOffsetDataVM() { Name = "Pressure", Register = ADR_PRESSURE_USER_OFFSET, Unit = "hPa" });
             // The humidity row is added only when the code signature is KM_51.
-            if (codeSignature == SensorType.GetCodeSignature(eType.KM_51))
+            if (SensorType.GetType(codeSignature) == eType.KM_51)
             {
                 Offsets.Add(new ValueOffsetDataVM() { Name = "Humidity", Register = ADR_HUMIDITY_USER_OFFSET, Unit = "%" });
             }
