@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -100,10 +101,12 @@ namespace DevExpress.Xpf.Grid
                 var args = new CustomSummaryEventArgs { Item = item, SummaryProcess = CustomSummaryProcess.Start };
                 CustomSummary?.Invoke(this, args);
                 args.SummaryProcess = CustomSummaryProcess.Calculate;
+                // An unbound column (its Binding names another property) gives the values of its FieldName.
+                string path = (Columns.OfType<GridColumn>().FirstOrDefault(c => c.FieldName == item.FieldName)?.Binding as Binding)?.Path.Path ?? item.FieldName;
                 foreach (object row in (IEnumerable)Items)
                 {
                     args.Row = row;
-                    args.FieldValue = row?.GetType().GetProperty(item.FieldName ?? "")?.GetValue(row);
+                    args.FieldValue = row?.GetType().GetProperty(path ?? "")?.GetValue(row);
                     CustomSummary?.Invoke(this, args);
                 }
                 args.SummaryProcess = CustomSummaryProcess.Finalize;

@@ -17,6 +17,11 @@ namespace Sensor_Service_Software.Settings
 		public int CalibWaitTime = 1;
 		public int CalibSampleTime = 2;
 		public string CalibrationPath;
+		/// <summary>
+		/// SHA-256 hash (hex) of the super user's password; empty, so the factory data stays closed
+		/// until one is set here.
+		/// </summary>
+		public string SuperUserPasswordHash = string.Empty;
 
 		public SettingsModel Settings = new SettingsModel();
 		public WindowSettingsModel WindowSettings = new WindowSettingsModel();

@@ -29,5 +29,13 @@ namespace Sensor_Service_Software.View
 			ThemeManager.SetTheme(this, selectedTheme);
 			DataContext = new SensorUpdateVM(modbus, settings, factoryData);
 		}
+
+		/// <summary>
+		/// The file control tells of a chosen file by an event; the view model checks it.
+		/// </summary>
+		private void OpenFileDialogCtrl_OnFileOpened(object sender, System.EventArgs e)
+		{
+			((ViewModel.SensorUpdateVM)DataContext).OnFileOpenedCommand.Execute(null);
+		}
 	}
 }
