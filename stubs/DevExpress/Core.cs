@@ -68,6 +68,9 @@ namespace DevExpress.Xpf.Core
                 SizeToContent = SizeToContent.WidthAndHeight, WindowStartupLocation = WindowStartupLocation.CenterScreen,
                 ShowInTaskbar = false, Topmost = true
             };
+            // The splash must not become the application's main window; the next window takes that place.
+            if (Application.Current?.MainWindow == _window)
+                Application.Current.MainWindow = null;
             EventManager.RegisterClassHandler(typeof(Window), FrameworkElement.LoadedEvent, new RoutedEventHandler(OtherWindowLoaded));
             _window.Show();
         }

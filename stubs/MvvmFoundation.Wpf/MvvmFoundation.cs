@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Reflection;
 using System.Windows.Input;
 
 namespace MvvmFoundation.Wpf
@@ -68,32 +69,41 @@ namespace MvvmFoundation.Wpf
     }
 
     /// <summary>
-    /// Passes a message string to every callback registered for it, in registration order.
+    /// Passes a message string to every callback registered for it, in registration order. Like the
+    /// original, it holds the callback's target weakly: a collected target is no longer called.
     /// </summary>
     public class Messenger
     {
-        private readonly Dictionary<string, List<Delegate>> _callbacks = new Dictionary<string, List<Delegate>>();
+        private readonly Dictionary<string, List<(WeakReference Target, MethodInfo Method, Delegate Static)>> _callbacks =
+            new Dictionary<string, List<(WeakReference, MethodInfo, Delegate)>>();
 
         public void Register(string message, Delegate callback)
         {
             lock (_callbacks)
             {
                 if (!_callbacks.TryGetValue(message, out var list))
-                    _callbacks[message] = list = new List<Delegate>();
-                list.Add(callback);
+                    _callbacks[message] = list = new List<(WeakReference, MethodInfo, Delegate)>();
+                list.Add(callback.Target == null ? (null, null, callback) : (new WeakReference(callback.Target), callback.Method, null));
             }
         }
 
         public void NotifyColleagues(string message)
         {
-            Delegate[] targets;
+            List<(WeakReference Target, MethodInfo Method, Delegate Static)> targets;
             lock (_callbacks)
             {
                 if (!_callbacks.TryGetValue(message, out var list)) return;
-                targets = list.ToArray();
+                list.RemoveAll(c => c.Target != null && !c.Target.IsAlive);
+                targets = new List<(WeakReference, MethodInfo, Delegate)>(list);
             }
             foreach (var callback in targets)
-                callback.DynamicInvoke();
+            {
+                object target = callback.Target?.Target;
+                if (callback.Static != null)
+                    callback.Static.DynamicInvoke();
+                else if (target != null)
+                    callback.Method.Invoke(target, null);
+            }
         }
     }
 }
