@@ -74,8 +74,14 @@ namespace DevExpress.Xpf.Grid
         {
             AutoGenerateColumns = false;
             CanUserAddRows = false;
-            ((INotifyCollectionChanged)Items).CollectionChanged += (s, e) => UpdateTotalSummary();
-            CellEditEnding += (s, e) => Dispatcher.BeginInvoke(new Action(UpdateTotalSummary));
+            ((INotifyCollectionChanged)Items).CollectionChanged += (s, e) =>
+            {
+                // A row's changed value changes the totals too.
+                foreach (var row in e.Action == NotifyCollectionChangedAction.Reset ? Items : (IEnumerable)e.NewItems ?? Array.Empty<object>())
+                    if (row is System.ComponentModel.INotifyPropertyChanged notifying)
+                        notifying.PropertyChanged += (r, p) => UpdateTotalSummary();
+                UpdateTotalSummary();
+            };
         }
 
         public event CustomSummaryEventHandler CustomSummary;
