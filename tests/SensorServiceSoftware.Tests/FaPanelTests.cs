@@ -18,23 +18,13 @@ namespace SensorServiceSoftware.Tests
     /// sensor stand-in (shipped FA510 map, CDAB). Blocks the sensor keeps apart overlap in the
     /// stand-in's flat memory (62006.., 62020..), so only registers no later write touches are checked.
     /// </summary>
-    public class FaPanelTests : IDisposable
+    public class FaPanelTests : ConnectedStandIn
     {
-        private readonly StandInSensor _device = new StandInSensor();
-        private readonly CsModbus _modbus;
         private readonly NorveMex _sensor;
 
         public FaPanelTests()
         {
-            _modbus = new CsModbus("127.0.0.1", (ushort)_device.StartTcp());
-            _modbus.Connect(false);
             _sensor = new NorveMex(_modbus);
-        }
-
-        public void Dispose()
-        {
-            _modbus.Dispose();
-            _device.Dispose();
         }
 
         private static void Run(MvvmFoundation.Wpf.RelayCommand command) => command.Execute(null);

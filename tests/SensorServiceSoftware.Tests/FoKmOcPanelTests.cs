@@ -16,22 +16,8 @@ using Xunit;
 
 namespace SensorServiceSoftware.Tests
 {
-    public class FoKmOcPanelTests : IDisposable
+    public class FoKmOcPanelTests : ConnectedStandIn
     {
-        private readonly StandInSensor _device = new StandInSensor();
-        private readonly CsModbus _modbus;
-
-        public FoKmOcPanelTests()
-        {
-            _modbus = new CsModbus("127.0.0.1", (ushort)_device.StartTcp());
-            _modbus.Connect(false);
-        }
-
-        public void Dispose()
-        {
-            _modbus.Dispose();
-            _device.Dispose();
-        }
 
         [Fact]
         public void OilParametersAndOilSelectionAreReadAndWritten()

@@ -8,23 +8,13 @@ using Xunit;
 
 namespace SensorServiceSoftware.Tests
 {
-    public class GalleVexTests : IDisposable
+    public class GalleVexTests : ConnectedStandIn
     {
-        private readonly StandInSensor _device = new StandInSensor();
-        private readonly CsModbus _modbus;
         private readonly NorveMex _sensor;
 
         public GalleVexTests()
         {
-            _modbus = new CsModbus("127.0.0.1", (ushort)_device.StartTcp());
-            _modbus.Connect(false);
             _sensor = new NorveMex(_modbus);
-        }
-
-        public void Dispose()
-        {
-            _modbus.Dispose();
-            _device.Dispose();
         }
 
         [Fact]

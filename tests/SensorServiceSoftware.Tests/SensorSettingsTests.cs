@@ -13,23 +13,9 @@ namespace SensorServiceSoftware.Tests
     /// <summary>
     /// The main window's settings groups, read and written as its commands do, against the stand-in.
     /// </summary>
-    public class SensorSettingsTests : System.IDisposable
+    public class SensorSettingsTests : ConnectedStandIn
     {
-        private readonly StandInSensor _standIn = new StandInSensor();
-        private readonly CsModbus _modbus;
         private readonly MainWindowViewDataModel _data = new MainWindowViewDataModel { IsAnalogCh2Enabled = true, IsAlarmCh2Enabled = true };
-
-        public SensorSettingsTests()
-        {
-            _modbus = new CsModbus("127.0.0.1", (ushort)_standIn.StartTcp());
-            _modbus.Connect(false);
-        }
-
-        public void Dispose()
-        {
-            _modbus.Dispose();
-            _standIn.Dispose();
-        }
 
         private MainWindowViewDataModel ReadBack(System.Action<MainWindowViewDataModel> get)
         {
@@ -49,11 +35,11 @@ namespace SensorServiceSoftware.Tests
             _data.ModbusSerialSettings.WordOrder = eMbWordOrder.ABCD;
             _data.SetRs485(_modbus);
 
-            Assert.Equal(new ushort[] { 17, 5, 2, 1, 0xABCD, 0xFF }, _standIn.Registers.Skip(2000).Take(6));
+            Assert.Equal(new ushort[] { 17, 5, 2, 1, 0xABCD, 0xFF }, _device.Registers.Skip(2000).Take(6));
             var read = ReadBack(d => d.GetRs485(_modbus)).ModbusSerialSettings;
             Assert.Equal((17, 9600, Parity.Even, StopBits.Two, eMbWordOrder.ABCD), (read.Id, read.SerialPortSettings.Baudrate, read.SerialPortSettings.Parity, read.SerialPortSettings.Stopbits, read.WordOrder));
 
-            _standIn.Registers[2004] = 0x1234;   // a word order that is neither ABCD nor CDAB
+            _device.Registers[2004] = 0x1234;   // a word order that is neither ABCD nor CDAB
             Assert.Equal(eMbWordOrder.CDAB, ReadBack(d => d.GetRs485(_modbus)).ModbusSerialSettings.WordOrder);
         }
 
