@@ -812,8 +812,8 @@ namespace ModbusLib
 
         public uint getOption()
         {
-            // Bit 5 (0x20) and the whole upper 16 bits are cleared from the option value.
-            return (getU32(MOD_ADR_OPTIONBOARD) & 0xFFDF);
+            // The upper 16 bits are cleared from the option value.
+            return (getU32(MOD_ADR_OPTIONBOARD) & 0xFFFF);
         }
 
         /// <summary>

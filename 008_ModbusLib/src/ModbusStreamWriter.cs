@@ -82,7 +82,7 @@ namespace ModbusLib
 			//each modbus register is 16bit/2byte
 			//so 5 registers is 10 bytes
 			int maxStringSize = registerLength * 2; 
-			if (str.Length > maxStringSize)
+			if (Encoding.UTF8.GetByteCount(str) > maxStringSize)
 				throw new Exception("string does not fit in registers");
 
 			List<byte> bytes =Encoding.UTF8.GetBytes(str).ToList();

@@ -176,7 +176,7 @@ namespace ModbusLib
 					if (GetConnectionStatus()) // is the device pinngable
 					{
 
-						if (_client != null && _client.Client.Connected)
+						if (_client != null && _client.Client?.Connected == true)
 						{
 							Dispose();
 						}
@@ -237,12 +237,12 @@ namespace ModbusLib
 
 			if (_client != null)
 			{
-				if (_client.Client.Connected)
+				if (_client.Client?.Connected == true)
 				{
 					_client.Client.Close(); 
 				}
 
-				_client.Client.Dispose(); 
+				_client.Client?.Dispose(); 
 				_client.Dispose();
 			}
 

@@ -1,11 +1,13 @@
 // Stand-in for DevExpress WPF (DevExpress.Xpf.Core, DevExpress.Mvvm): plain WPF types with only the
 // members this project calls. ThemedWindow is a Window; Theme and ThemeManager hold the theme name;
-// the splash screen is a plain window that closes when the first other window has loaded.
+// the splash screen is a plain window that closes when the first other window has loaded, or once
+// the application's startup has run.
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Media.Imaging;
+using System.Windows.Threading;
 
 [assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/core", "DevExpress.Xpf.Core")]
 [assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/grid", "DevExpress.Xpf.Grid")]
@@ -30,8 +32,6 @@ namespace DevExpress.Xpf.Core
         public static string ApplicationThemeName { get; set; }
 
         public static void SetTheme(DependencyObject element, Theme theme) => element.SetValue(ThemeProperty, theme);
-
-        public static Theme GetTheme(DependencyObject element) => (Theme)element.GetValue(ThemeProperty);
     }
 
     public static class ThemedMessageBox
@@ -49,14 +49,16 @@ namespace DevExpress.Xpf.Core
 
         public static SplashScreenManager CreateFluent(Mvvm.DXSplashScreenViewModel viewModel) => new SplashScreenManager(viewModel);
 
-        /// <summary>Shows the splash window; it closes as soon as another window has loaded.</summary>
+        /// <summary>
+        /// Shows the splash window; it closes as soon as another window has loaded, or when the
+        /// application's startup (the first operation of its dispatcher) has run, whether or not a window opened.
+        /// </summary>
         public void ShowOnStartup()
         {
             var status = new TextBlock { Margin = new Thickness(10) };
             status.SetBinding(TextBlock.TextProperty, nameof(Mvvm.DXSplashScreenViewModel.Status));
             var panel = new StackPanel();
-            try { panel.Children.Add(new Image { Source = new BitmapImage(_viewModel.Logo), Height = 100 }); }
-            catch (Exception) { }
+            panel.Children.Add(new Image { Source = new BitmapImage(_viewModel.Logo), Height = 100 });
             panel.Children.Add(new TextBlock { Text = _viewModel.Title, FontSize = 20, Margin = new Thickness(10) });
             panel.Children.Add(status);
             panel.Children.Add(new TextBlock { Text = _viewModel.Copyright, Margin = new Thickness(10) });
@@ -73,15 +75,22 @@ namespace DevExpress.Xpf.Core
                 Application.Current.MainWindow = null;
             EventManager.RegisterClassHandler(typeof(Window), FrameworkElement.LoadedEvent, new RoutedEventHandler(OtherWindowLoaded));
             _window.Show();
+            DispatcherHooks hooks = Application.Current.Dispatcher.Hooks;
+            DispatcherOperation startup = null;
+            hooks.OperationStarted += (s, e) => startup ??= e.Operation;
+            hooks.OperationCompleted += (s, e) => { if (e.Operation == startup) Close(); };
         }
 
         private void OtherWindowLoaded(object sender, RoutedEventArgs e)
         {
-            if (_window != null && !ReferenceEquals(sender, _window))
-            {
-                _window.Close();
-                _window = null;
-            }
+            if (!ReferenceEquals(sender, _window))
+                Close();
+        }
+
+        private void Close()
+        {
+            _window?.Close();
+            _window = null;
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using GalleVex;
 using ModbusLib;
+using Sensor_Service_Software.DeviceSpecific.ViewModel;
 using Sensor_Service_Software.FA5xx.Model;
 using Sensor_Service_Software.FA5xx.ViewModel;
 using Sensor_Service_Software.UserControls.ViewModel;
@@ -203,18 +204,33 @@ namespace SensorServiceSoftware.Tests
         }
 
         [Fact]
+        public void LocationTooLongInBytesIsRefusedAndLeavesTheNextCalibrationDate()
+        {
+            uint nextCalDate = _device.ReadU32(CsModbus.MOD_ADR_NEXTCAL_DATE);
+            Assert.Throws<Exception>(() => _modbus.SetLocation("Prüfstand Süd 12"));
+            Assert.Equal(nextCalDate, _device.ReadU32(CsModbus.MOD_ADR_NEXTCAL_DATE));
+        }
+
+        [Fact]
         public void SystemPressureIsReadAndWritten()
         {
             _device.WriteU32(NorveMex.MOD_ADR_SYS_PRES_SET, 1);
             _device.WriteFloat(NorveMex.MOD_ADR_SYS_PRES_SET + 2, 980f);
             _device.WriteFloat(NorveMex.MOD_ADR_SYS_PRES_SET + 4, 1013f);
-            var vm = new FaSystemPressureVM(_sensor);
+            _device.WriteU32(CsModbus.MOD_ADR_OPTIONBOARD, 0x0021);
+            _device.WriteU32(NorveMex.MOD_ADR_INTERNAL_PRES, 1);
+            _device.WriteFloat(NorveMex.MOD_ADR_INTERNAL_PRES + 2, 3.5f);
+            var vm = new FaSettingsVM(_modbus).SystemPressureData;
             Assert.Equal((true, 980f, 1013f), (vm.ExtPresEnabled, vm.SysPres, vm.RefPres));
+            Assert.Equal((true, 3.5f, ePressureType.Absolute), (vm.InternalPressureSensor, vm.PressureOffset, vm.PressureType));
 
             vm.ExtPresEnabled = false;
             vm.SysPres = 1100f;
+            vm.PressureOffset = -1.5f;
+            vm.PressureType = ePressureType.Relative;
             Run(vm.SetSystemPressureCommand);
             Assert.Equal((0u, 1100f, 1013f), (_device.ReadU32(NorveMex.MOD_ADR_SYS_PRES_SET), _device.ReadFloat(NorveMex.MOD_ADR_SYS_PRES_SET + 2), _device.ReadFloat(NorveMex.MOD_ADR_SYS_PRES_SET + 4)));
+            Assert.Equal((0u, -1.5f), (_device.ReadU32(NorveMex.MOD_ADR_INTERNAL_PRES), _device.ReadFloat(NorveMex.MOD_ADR_INTERNAL_PRES + 2)));
         }
 
         [Fact]

@@ -65,6 +65,19 @@ namespace SensorServiceSoftware.Tests
         }
 
         [Fact]
+        public void TcpReconnectsWhenTheDeviceComesBackOnTheSamePort()
+        {
+            var sensor = new StandInSensor();
+            using var modbus = ConnectTcp(sensor);
+            sensor.Dispose();
+            Assert.ThrowsAny<Exception>(() => modbus.getU32(0));
+
+            using var restarted = new StandInSensor();
+            restarted.StartTcp(sensor.TcpPort);
+            Assert.Equal(21050123u, modbus.getU32(0));
+        }
+
+        [Fact]
         public void FactoryModeAndSecureRegisterWritesCarryValueAndMaskedCheck()
         {
             using var sensor = new StandInSensor();

@@ -28,5 +28,10 @@ namespace Sensor_Service_Software.Oc.UserControls
         {
             InitializeComponent();
         }
+
+        private void CalibrationDescriptionComboboxSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            Data?.CalibrationDescriptionComboboxSelectionChangedCommand.Execute(null);
+        }
     }
 }
