@@ -28,7 +28,7 @@ namespace Network
         private const Int32 PORT_NUMBER = 8800;
 
         /// <summary>
-        /// Where the search request goes: the broadcast address, or 127.0.0.1 for tests and tries.
+        /// Where the search request goes: the broadcast address unless set.
         /// </summary>
         public static IPAddress SearchAddress = IPAddress.Broadcast;
 

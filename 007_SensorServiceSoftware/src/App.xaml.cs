@@ -93,7 +93,7 @@ namespace Sensor_Service_Software
 			// Branding.json must sit next to the executable. This runs in the constructor, outside
 			// any catch, so a missing or malformed file stops startup.
 			var branding = Branding = JsonConvert.DeserializeObject<Sensor.Branding>(File.ReadAllText(
-				Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Branding.json")));
+				Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\Branding.json"));
 
 			var viewModel = new DXSplashScreenViewModel
 			{

@@ -50,8 +50,8 @@ namespace DevExpress.Xpf.Core
         public static SplashScreenManager CreateFluent(Mvvm.DXSplashScreenViewModel viewModel) => new SplashScreenManager(viewModel);
 
         /// <summary>
-        /// Shows the splash window; it closes as soon as another window has loaded, or when the
-        /// application's startup (the first operation of its dispatcher) has run, whether or not a window opened.
+        /// Shows the splash window; it closes as soon as another window has loaded, or once the
+        /// application's startup (its dispatcher's first operation) has run.
         /// </summary>
         public void ShowOnStartup()
         {

@@ -22,7 +22,6 @@ namespace DevExpress.Data
         public Xpf.Grid.GridSummaryItem Item { get; set; }
         public CustomSummaryProcess SummaryProcess { get; set; }
         public string FieldName => Item?.FieldName;
-        public object Row { get; set; }
         public object FieldValue { get; set; }
         public object TotalValue { get; set; }
         /// <summary>The same value as TotalValue.</summary>
@@ -100,7 +99,7 @@ namespace DevExpress.Xpf.Grid
         }
 
         /// <summary>Runs the custom summary of every total summary item over the current rows.</summary>
-        public void UpdateTotalSummary()
+        private void UpdateTotalSummary()
         {
             foreach (GridSummaryItem item in TotalSummary)
             {
@@ -111,7 +110,6 @@ namespace DevExpress.Xpf.Grid
                 string path = (Columns.OfType<GridColumn>().FirstOrDefault(c => c.FieldName == item.FieldName)?.Binding as Binding)?.Path.Path ?? item.FieldName;
                 foreach (object row in (IEnumerable)Items)
                 {
-                    args.Row = row;
                     args.FieldValue = row?.GetType().GetProperty(path ?? "")?.GetValue(row);
                     CustomSummary?.Invoke(this, args);
                 }

@@ -59,13 +59,9 @@ namespace NModbus
         public SlaveException(byte slaveAddress, byte functionCode, byte exceptionCode)
             : base($"Slave {slaveAddress} answered function 0x{functionCode:X2} with exception code {exceptionCode}.")
         {
-            SlaveAddress = slaveAddress;
-            FunctionCode = functionCode;
             SlaveExceptionCode = exceptionCode;
         }
 
-        public byte SlaveAddress { get; }
-        public byte FunctionCode { get; }
         public byte SlaveExceptionCode { get; }
     }
 }

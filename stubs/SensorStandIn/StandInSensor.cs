@@ -129,11 +129,6 @@ namespace SensorStandIn
 
         #region Register memory
 
-        public ushort ReadU16(ushort address)
-        {
-            return Registers[address];
-        }
-
         /// <summary>Two registers in the word order of register 2499.</summary>
         public uint ReadU32(ushort address)
         {

@@ -14,7 +14,7 @@ namespace SensorServiceSoftware.Tests
     {
         private const uint Signature = 0x704D5241; // the stand-in's FA510 code signature
         private readonly string _path = Path.Combine(Path.GetTempPath(), "fw_" + Guid.NewGuid().ToString("N") + ".bin");
-        private readonly byte[] _image;
+        private byte[] _image;
 
         // The L431 layout of SensorUpdateVM, with small made-up pages for the serial upload.
         private static FirmwareUploadSettings Settings() => new FirmwareUploadSettings
@@ -25,19 +25,26 @@ namespace SensorServiceSoftware.Tests
 
         public FirmwareTests()
         {
-            // 700-byte image: header at 128 (length, crc, signature, version 3.10, pack date, names),
-            // the crc field chosen so that the file's 32-bit word sum is zero.
-            _image = new byte[700];
+            WriteImage(700, 128);
+        }
+
+        /// <summary>
+        /// An image with its header at the offset (length, crc, signature, version 3.10, pack date,
+        /// names), the crc field chosen so that the file's 32-bit word sum is zero.
+        /// </summary>
+        private void WriteImage(int length, int header)
+        {
+            _image = new byte[length];
             for (int i = 0; i < _image.Length; i++) _image[i] = (byte)(i * 7 + 3);
-            Array.Clear(_image, 128, 116);
-            BitConverter.GetBytes((uint)_image.Length).CopyTo(_image, 128);
-            BitConverter.GetBytes(Signature).CopyTo(_image, 136);
-            BitConverter.GetBytes(0x0003000Au).CopyTo(_image, 140);
-            BitConverter.GetBytes(86400u).CopyTo(_image, 144);
-            "FA5xx App"u8.ToArray().CopyTo(_image, 148);
+            Array.Clear(_image, header, 116);
+            BitConverter.GetBytes((uint)_image.Length).CopyTo(_image, header);
+            BitConverter.GetBytes(Signature).CopyTo(_image, header + 8);
+            BitConverter.GetBytes(0x0003000Au).CopyTo(_image, header + 12);
+            BitConverter.GetBytes(86400u).CopyTo(_image, header + 16);
+            "FA5xx App"u8.ToArray().CopyTo(_image, header + 20);
             uint sum = 0;
             for (int i = 0; i < _image.Length; i += 4) sum += BitConverter.ToUInt32(_image, i);
-            BitConverter.GetBytes(0u - sum).CopyTo(_image, 132);
+            BitConverter.GetBytes(0u - sum).CopyTo(_image, header + 4);
             File.WriteAllBytes(_path, _image);
         }
 
@@ -97,13 +104,19 @@ namespace SensorServiceSoftware.Tests
             Assert.Equal(0, sensor.Registers[3502 + 119]);
         }
 
+        private static CsModbus ConnectRtu(StandInSensor sensor, out SerialPort port)
+        {
+            port = new SerialPort(sensor.StartRtu(), 19200);
+            var modbus = new CsModbus(port, 1);
+            modbus.Connect(false);
+            return modbus;
+        }
+
         [Fact]
         public void SerialUploadWritesPagesOverRtu()
         {
             using var sensor = new StandInSensor();
-            var port = new SerialPort(sensor.StartRtu(), 19200);
-            using var modbus = new CsModbus(port, 1);
-            modbus.Connect(false);
+            using var modbus = ConnectRtu(sensor, out SerialPort port);
             var upload = new FirmwareUploadSerial(modbus, port, Settings());
             var progress = new List<int>();
             var sectors = new List<int>();
@@ -127,6 +140,49 @@ namespace SensorServiceSoftware.Tests
             Assert.Equal(Word(512 + 10), sensor.Registers[61025]);
             Assert.Equal(0, sensor.Registers[61020]);
             Assert.True(port.IsOpen && port.BaudRate == 19200);
+        }
+
+        [Fact]
+        public void L151UploadOfTheFa510SendsItsSectorsOverRtu()
+        {
+            using var sensor = new StandInSensor();
+            using var modbus = ConnectRtu(sensor, out SerialPort port);
+            Assert.Equal(eCpuType.STM32L151, SensorType.GetCpuType(modbus.GetCodeSignatureApp()));
+            // SensorUpdateVM.GetUploadSettings for an STM32L151; its signature sits at 260.
+            var upload = new FirmwareUploadSerialL151(modbus, port, new FirmwareUploadSettings { WordOrder = eMbWordOrder.ABCD, HeaderOffset = 252 });
+            WriteImage(4096 + 4000, 252);
+            upload.CheckFirmware(_path, Signature);
+            var sectors = new List<int>();
+            var results = Watch(upload, new List<int>(), sectors);
+
+            upload.Upload(_path);
+
+            Assert.Equal(new object[] { true }, results);
+            Assert.Equal(new[] { 1, 2 }, sectors);
+            // 32 pages announced; sector 3 (the 4000 bytes, padded) went last, in 246-byte blocks.
+            Assert.Equal(new ushort[] { 32, 3, 3 }, new[] { sensor.Registers[61000], sensor.Registers[61010], sensor.Registers[61030] });
+            Assert.Equal((Word(8032), Word(8094), 0), (sensor.Registers[61020], sensor.Registers[61051], sensor.Registers[61052]));
+            Assert.Equal(Word(4096 + 3690 + 160), sensor.Registers[61100]);
+        }
+
+        [Fact]
+        public void BootloaderFileIsErasedAndFlashedInBlocksFromTheBootAddress()
+        {
+            using var sensor = new StandInSensor();
+            using var modbus = ConnectRtu(sensor, out SerialPort port);
+            string boot = Path.Combine(Path.GetDirectoryName(_path), "BOOT_" + Path.GetFileName(_path));
+            File.Move(_path, boot);
+            var upload = new FirmwareUploadSerial(modbus, port, Settings());
+            var results = Watch(upload, new List<int>(), new List<int>());
+
+            upload.Upload(boot);
+            File.Delete(boot);
+
+            Assert.Equal(new object[] { true }, results);
+            Assert.Equal(new ushort[] { 0x454E, 0x4F50 }, sensor.Registers[60496..60498]);
+            // 700 bytes in three 240-byte blocks: the last one at 0x08000000 + 480, padded.
+            Assert.Equal(0x080001E0u, sensor.ReadU32(CsModbus.MOD_ADR_Write_FLASH));
+            Assert.Equal((Word(480), Word(698), 0), (sensor.Registers[61070], sensor.Registers[61070 + 109], sensor.Registers[61070 + 110]));
         }
     }
 }

@@ -132,6 +132,18 @@ namespace SensorServiceSoftware.Tests
         }
 
         [Fact]
+        public void OcPidCalibrationItemCarriesFifteenPointsInFifteenSlots()
+        {
+            var oc = new OcModbus(_modbus);
+            var item = new PidCalibrationItem();
+            for (int i = 0; i < 16; i++) item.Points[i] = new PidCalibrationPoint { Raw = i + 0.5f };
+            oc.setPidCalibrationItem(item, 14);
+            var read = oc.getPidCalibrationItem(14);
+            Assert.Equal((14.5f, 0f), (read.Points[14].Raw, read.Points[15].Raw));
+            Assert.Throws<IndexOutOfRangeException>(() => oc.getPidCalibrationItem(15));
+        }
+
+        [Fact]
         public void OcCalibrationAdjustmentIsReadAndWritten()
         {
             _device.WriteFloat(33500, 0.5f); _device.WriteFloat(33502, 1.25f);

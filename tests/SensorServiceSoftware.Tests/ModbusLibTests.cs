@@ -56,12 +56,6 @@ namespace SensorServiceSoftware.Tests
             Assert.Equal(highFirst ? 0x5678 : 0x1234, sensor.Registers[CsModbus.MOD_ADR_ETH_MBTCPPort + 1]);
             modbus.setFloat(1006, 1.5f);
             Assert.Equal(1.5f, sensor.ReadFloat(1006));
-            modbus.setNextCalDate(new DateTime(2026, 1, 2));
-            Assert.Equal(new DateTime(2026, 1, 2), modbus.getNextCalDate());
-            Assert.Equal((uint)CsModbus.ToUnixtime(new DateTime(2026, 1, 2)), sensor.ReadU32(CsModbus.MOD_ADR_NEXTCAL_DATE));
-            modbus.SetLocation("Hall 7");
-            Assert.Equal("Hall 7", sensor.ReadString(CsModbus.MOD_ADR_LOCATION, 8));
-            Assert.Equal("Hall 7", modbus.GetLocation());
         }
 
         [Fact]

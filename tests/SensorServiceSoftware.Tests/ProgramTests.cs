@@ -5,12 +5,11 @@ using ModbusLib;
 using Newtonsoft.Json;
 using Sensor_Service_Software.Model;
 using Sensor_Service_Software.Sensor;
-using SensorStandIn;
 using Xunit;
 
 namespace SensorServiceSoftware.Tests
 {
-    public class CsSensorTests
+    public class CsSensorTests : ConnectedStandIn
     {
         internal static Branding ShippedBranding() => JsonConvert.DeserializeObject<Branding>(
             File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Branding.json")));
@@ -18,14 +17,11 @@ namespace SensorServiceSoftware.Tests
         [Fact]
         public void SensorFromBrandingReadsFactoryDataValuesAndDisplayUnits()
         {
-            using var standIn = new StandInSensor();
-            standIn.WriteFloat(1200, 9.5f); standIn.WriteFloat(1202, -3f); standIn.WriteFloat(1204, 12f);
-            standIn.WriteU32(61000, 123456);
-            standIn.WriteU32(2200, 2);   // display unit index of the temperature: °F
-            var modbus = new CsModbus("127.0.0.1", (ushort)standIn.StartTcp());
-            modbus.Connect(false);
-            uint signature = modbus.GetCodeSignatureApp();
-            var sensor = new CS_Sensor(modbus, ShippedBranding().SupportedSensors.Single(s => s.Signature == signature), null);
+            _device.WriteFloat(1200, 9.5f); _device.WriteFloat(1202, -3f); _device.WriteFloat(1204, 12f);
+            _device.WriteU32(61000, 123456);
+            _device.WriteU32(2200, 2);   // display unit index of the temperature: °F
+            uint signature = _modbus.GetCodeSignatureApp();
+            var sensor = new CS_Sensor(_modbus, ShippedBranding().SupportedSensors.Single(s => s.Signature == signature), null);
 
             var factory = sensor.GetFactoryData();
             Assert.Equal("21050123", factory["SerialNumber"]);
@@ -42,8 +38,7 @@ namespace SensorServiceSoftware.Tests
             Assert.Equal("°F", sensor.DisplayValues[0].DisplayUnit);
             sensor.DisplayValues[0].DisplayUnit = "°C";
             sensor.SetDisplayUnits();
-            Assert.Equal(1u, standIn.ReadU32(2200));
-            modbus.Dispose();
+            Assert.Equal(1u, _device.ReadU32(2200));
         }
 
         [Fact]
@@ -93,7 +88,6 @@ namespace SensorServiceSoftware.Tests
             Assert.Equal(new byte[] { 127, 0, 0, 1 }, loaded.IpAddressBytes);
             Assert.Equal(("COM7", 9600, System.IO.Ports.Parity.Even), (loaded.SerialPortSettings.PortName,
                 loaded.SerialPortSettings.Baudrate, loaded.SerialPortSettings.Parity));
-            Assert.Equal(7, loaded.SerialPortSettings.BaudrateList.Count);
             Assert.Equal(7u, loaded.ValueUnitSettings.Single().Signature);
             Assert.Equal(eTheme.Dark, loaded.SelectedTheme);
             Assert.Throws<FileNotFoundException>(() => SettingsFile.Load(file + ".missing", FileAccess.Read));

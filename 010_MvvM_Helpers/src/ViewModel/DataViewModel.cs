@@ -16,14 +16,11 @@ namespace MvvM_Helpers.ViewModel
             _Data = data;
         }
 
+        /// <summary>Replaces the wrapped data, as Set does.</summary>
         public T Data
         {
             get { return _Data; }
-            set
-            {
-                _Data = value;
-                RaisePropertyChanged("Data");
-            }
+            set { Set(value); }
         }
 
         /// <summary>Replaces the wrapped data and tells every binding that all properties changed.</summary>

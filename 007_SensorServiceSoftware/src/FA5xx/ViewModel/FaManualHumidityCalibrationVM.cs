@@ -170,7 +170,6 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
                 ProgramSettings.Instance.CalibWaitTime = _WaitTime;
                 ProgramSettings.Instance.CalibSampleTime = _SampleTime;
                 StopCalibTask();
-                App.Messenger.NotifyColleagues("CalibrationClose");
             }
             catch (Exception exception)
             {

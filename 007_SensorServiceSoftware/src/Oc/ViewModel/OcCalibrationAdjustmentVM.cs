@@ -64,7 +64,7 @@ namespace Sensor_Service_Software.Oc.ViewModel
 
             try
             {
-                CalibrationAdjustment.Set(_modbus.getCalibrationAdjustment());
+                CalibrationAdjustment.Data = _modbus.getCalibrationAdjustment();
             }
             catch (Exception exc)
             {
