@@ -129,8 +129,8 @@ namespace Firmware
             return ((UInt16)(version >> 16)).ToString() + "." + ((UInt16)(version)).ToString("D2");
         }
         /// <summary>
-        /// Returns only the Milliseconds component of the elapsed time, so 1.2 s reports 200;
-        /// returns 0 when all nTry attempts time out, which also matches a fast success.
+        /// Returns the elapsed time in whole milliseconds, so 1.2 s reports 1200; returns 0 when all
+        /// nTry attempts time out.
         /// </summary>
         public int TryToConnect(int nTry, int timeout)
         {
@@ -142,7 +142,7 @@ namespace Firmware
                 {
                     _modbus.GetCodeSignature();
                     TimeSpan delta = DateTime.Now - t0;
-                    return delta.Milliseconds;
+                    return (int)delta.TotalMilliseconds;
                 }
                 catch (TimeoutException)
                 {
@@ -205,7 +205,8 @@ namespace Firmware
                     byte[] help = new byte[2];
                     help[0] = dat[index];
                     help[1] = 0x00;
-                    ret[index++] = ToUInt16(help, 0);
+                    ret[restLng / 2] = ToUInt16(help, 0);
+                    index++;
                 }
             }
             else
@@ -271,7 +272,10 @@ namespace Firmware
             catch (InvalidOperationException)
             {
             }
-            _modbus.Interface.SetReadTimeout(timeout);
+            finally
+            {
+                _modbus.Interface.SetReadTimeout(timeout);
+            }
         }
 
         public bool UpdateBootloader(string filePath)
@@ -283,10 +287,10 @@ namespace Firmware
             UInt16[] SendData = new UInt16[120];
 
             _modbus.setFactoryMode();
-            EraseBootloader();
 
             try
             {
+                EraseBootloader();
                 using (FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     // Percent per byte, e.g. a 4800-byte file gives about 0.0208, so 240 bytes is

@@ -79,8 +79,7 @@ namespace Firmware
                     {
                         MemCopyBytesToMB(ref SendData, 0, ref ReadData, n, FLASH_BLOCK_LENGTH);
                         _modbus.WriteExtFlash(address, SendData);
-                        // Passes the data byte value at n, not a position.
-                        OnUpdateDataBytePos(ReadData[n]);
+                        OnUpdateDataBytePos(n);
 
                         OnUpdateSectorPos(n);
                         n += FLASH_BLOCK_LENGTH;
@@ -93,7 +92,8 @@ namespace Firmware
                     {
                         resetDeviceToBoot();
                     }
-                    catch
+                    catch { }
+                    finally
                     {
                         //delay
                         DateTime t0;
@@ -113,8 +113,7 @@ namespace Firmware
 
                         // 2nd step: wait until device is connedtetd
                         t0 = DateTime.Now;
-                        // This loop does not sleep, so it polls continuously until reconnect or 20
-                        // s have passed.
+                        // Polls once a second until reconnect or 20 s have passed.
                         while (!_modbus.Interface.GetConnectionStatus() && tcounter < 50)
                         {
                             if ((DateTime.Now - t0).TotalSeconds > 20)
@@ -124,6 +123,7 @@ namespace Firmware
                             }
                             else
                             {
+                                Thread.Sleep(1000);
                                 tcounter++;
                                 OnUpdateProgress((int)(procFin + actDur * tcounter));
                             }

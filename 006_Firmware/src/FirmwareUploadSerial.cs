@@ -85,6 +85,8 @@ namespace Firmware
                         {
                             oldReadTimeout = _modbus.Interface.GetReadTimeout();
                             oldWriteTimeout = _modbus.Interface.GetWriteTimeout();
+                            _modbus.Interface.SetReadTimeout(ReadTOut);
+                            _modbus.Interface.SetWriteTimeout(WriteTOut);
                         }
 
                         _modbus.WordOrder = _settings.WordOrder;

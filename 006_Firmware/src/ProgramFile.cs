@@ -76,7 +76,7 @@ namespace Firmware
         public UInt32 ReadCodeSigBoot(string filePath)
         {
             byte[] data = new byte[0x134];
-            FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
+            using FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
             fs.Read(data, 0, 0x134);
             int index = 0x130;
             return ReadU32(data, ref index);
@@ -153,9 +153,8 @@ namespace Firmware
             }
 
             string retValue = new string(Bez);
-            // Strings are cut at the first NUL; a field with no NUL makes IndexOf return -1 and
-            // Substring throw.
-            return retValue.Substring(0, retValue.IndexOf('\0'));
+            // Strings are cut at the first NUL; a field with no NUL keeps its whole width.
+            return retValue.Split('\0')[0];
         }
 
         protected static string ToVersionString(UInt32 version)

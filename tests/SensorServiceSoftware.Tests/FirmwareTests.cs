@@ -41,7 +41,7 @@ namespace SensorServiceSoftware.Tests
             BitConverter.GetBytes(Signature).CopyTo(_image, header + 8);
             BitConverter.GetBytes(0x0003000Au).CopyTo(_image, header + 12);
             BitConverter.GetBytes(86400u).CopyTo(_image, header + 16);
-            "FA5xx App"u8.ToArray().CopyTo(_image, header + 20);
+            "FA5xx App V3.10a"u8.ToArray().CopyTo(_image, header + 20);
             uint sum = 0;
             for (int i = 0; i < _image.Length; i += 4) sum += BitConverter.ToUInt32(_image, i);
             BitConverter.GetBytes(0u - sum).CopyTo(_image, header + 4);
@@ -59,7 +59,7 @@ namespace SensorServiceSoftware.Tests
             program.Read(_path, 128);
             Assert.Equal(Signature, program.Header.CodeSignature);
             Assert.Equal("3.10", program.Header.CodeVersionString);
-            Assert.Equal("FA5xx App", program.Header.ProjectName);
+            Assert.Equal("FA5xx App V3.10a", program.Header.ProjectName); // fills its 16 bytes, no NUL
             Assert.Equal(new DateTime(1970, 1, 2), program.Header.PackDateW);
 
             var upload = new FirmwareUploadEthernet(null, Settings());
@@ -97,7 +97,8 @@ namespace SensorServiceSoftware.Tests
             Assert.Equal(new object[] { true }, results);
             // 700 bytes go out in three 240-byte blocks (the last padded); one 64 KiB erase at 0.
             Assert.Equal(new[] { 0, 240, 480 }, sectors);
-            Assert.True(progress[^1] >= 50);
+            // then it waits for the restart: the device stays reachable, so the full 30 s
+            Assert.Equal(100, progress[^1]);
             Assert.Equal(0u, sensor.ReadU32(3498));
             Assert.Equal(480u, sensor.ReadU32(3500));
             Assert.Equal(Word(480), sensor.Registers[3502]);
@@ -140,6 +141,14 @@ namespace SensorServiceSoftware.Tests
             Assert.Equal(Word(512 + 10), sensor.Registers[61025]);
             Assert.Equal(0, sensor.Registers[61020]);
             Assert.True(port.IsOpen && port.BaudRate == 19200);
+
+            // The caller's timeouts hold while the pages go out, and the old ones come back.
+            var before = (modbus.Interface.GetReadTimeout(), modbus.Interface.GetWriteTimeout());
+            var during = new List<(int, int)>();
+            upload.ReportUpdateSectorPos += _ => during.Add((modbus.Interface.GetReadTimeout(), modbus.Interface.GetWriteTimeout()));
+            upload.Upload(_path, 2500, 3000);
+            Assert.Equal(new[] { (2500, 3000), (2500, 3000), (2500, 3000) }, during);
+            Assert.Equal(before, (modbus.Interface.GetReadTimeout(), modbus.Interface.GetWriteTimeout()));
         }
 
         [Fact]
