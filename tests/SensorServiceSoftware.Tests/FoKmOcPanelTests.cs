@@ -67,6 +67,10 @@ namespace SensorServiceSoftware.Tests
             calibration.GetCalibrationCmd.Execute(null);
             Assert.Equal(2, calibration.CalibrationCnt);
             Assert.Equal((4.5f, 41f), (calibration.Calibration[1].Raw, calibration.Calibration[1].Calibration));
+
+            // an unprogrammed table (count all ones) shows the ten pairs that the block holds
+            _device.WriteU32(0xF232, 0xFFFFFFFF);
+            Assert.Equal(10, new FoCalibrationVM(new FoModbus(_modbus)).CalibrationCnt);
         }
 
         [Fact]
@@ -110,8 +114,7 @@ namespace SensorServiceSoftware.Tests
             item.Points[1].Raw = 7.5f;
             oc.setPidCalibrationItem(item, 3);
 
-            var calibration = new OcCalibrationVM(oc);
-            calibration.GetCommand.Execute(null); // reads the description of the slot the sensor selects
+            var calibration = new OcCalibrationVM(oc); // shows the description of the slot the sensor selects
             Assert.Equal((ushort)3, calibration.CalibrationDescriptionSelectedIndex);
             Assert.Equal(("Isobutylene", "PID-A7", 12.5f), (calibration.SelectedCalibrationDescription.Name, calibration.CalibrationParameter.PidIdentifier, calibration.CalibrationParameter.PidZero_mV));
             calibration.CalibrationDescriptionComboboxSelectionChangedCommand.Execute(null);

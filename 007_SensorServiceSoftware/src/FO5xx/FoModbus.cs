@@ -35,8 +35,9 @@ namespace Sensor_Service_Software.FO5xx
 
             model.Date = reader.ReadU32();
             uint count = reader.ReadU32();
-            // The count read from the device decides how many pairs are decoded.
-            for(int i = 0; i < count; i++)
+            // The count read from the device decides how many pairs are decoded, at most the ten
+            // that the block holds.
+            for(int i = 0; i < Math.Min(count, 10u); i++)
             {
                 CalibrationValueModel value = new CalibrationValueModel
                 {

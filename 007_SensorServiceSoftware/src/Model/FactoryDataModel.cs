@@ -76,29 +76,34 @@ namespace Sensor_Service_Software.Model
                 // Every write is wrapped in factory mode, including the OcModbus and KmModbus
                 // fields.
                 _modbus.setFactoryMode();
-                switch (parameter.ToString())
+                try
                 {
-                    case "SerialNumber": _modbus.setSerial(Value); break;
-                    case "PartNumber": _modbus.setPartNum(Value); break;
-                    case "HardwareVersion": _modbus.setHwVersion(Value); break;
-                    case "ProductionCode": _modbus.setProductionCode(Value); break;
-                    // DateTime.Parse uses the current culture, so the text in Value must match the
-                    // local date format or the write is skipped by the exception.
-                    case "ProductionDate": _modbus.setProductionDate(DateTime.Parse(Value)); break;
-                    case "CustomerSerial": _kmModbus.SetSerialEvrato(Value); break;
-                    case "MaterialNumber": _kmModbus.SetMaterialNumber(Value); break;
+                    switch (parameter.ToString())
+                    {
+                        case "SerialNumber": _modbus.setSerial(Value); break;
+                        case "PartNumber": _modbus.setPartNum(Value); break;
+                        case "HardwareVersion": _modbus.setHwVersion(Value); break;
+                        case "ProductionCode": _modbus.setProductionCode(Value); break;
+                        // DateTime.Parse uses the current culture, so the text in Value must match the
+                        // local date format or the write is skipped by the exception.
+                        case "ProductionDate": _modbus.setProductionDate(DateTime.Parse(Value)); break;
+                        case "CustomerSerial": _kmModbus.SetSerialEvrato(Value); break;
+                        case "MaterialNumber": _kmModbus.SetMaterialNumber(Value); break;
 
-                    // OcModbus
-                    case "PID PartNumber": _ocModbus.setPidPartNum(Value); break;
-                    case "PID HardwareVersion": _ocModbus.setPidHwVersion(Value); break;
-                    case "PID SerialNumber": _ocModbus.setPidSerial(Value); break;
-                    case "PID ProductionCode": _ocModbus.setPidProductionCode(Value); break;
-                    case "PID ProductionDate": _ocModbus.setPidProductionDate(DateTime.Parse(Value)); break;
-                    case "PID CalibrationDate": _ocModbus.setPidCalibrationDate(DateTime.Parse(Value)); break;
+                        // OcModbus
+                        case "PID PartNumber": _ocModbus.setPidPartNum(Value); break;
+                        case "PID HardwareVersion": _ocModbus.setPidHwVersion(Value); break;
+                        case "PID SerialNumber": _ocModbus.setPidSerial(Value); break;
+                        case "PID ProductionCode": _ocModbus.setPidProductionCode(Value); break;
+                        case "PID ProductionDate": _ocModbus.setPidProductionDate(DateTime.Parse(Value)); break;
+                        case "PID CalibrationDate": _ocModbus.setPidCalibrationDate(DateTime.Parse(Value)); break;
+                    }
                 }
-                // Only reached when the write succeeds; if it throws, control jumps to the catch
-                // and factory mode is not quit here.
-                _modbus.quitFactoryMode();
+                finally
+                {
+                    // Quit also when the write fails, so the device does not stay in factory mode.
+                    _modbus.quitFactoryMode();
+                }
             }
             catch (Exception exp)
             {

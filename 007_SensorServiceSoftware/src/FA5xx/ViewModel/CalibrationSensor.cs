@@ -153,14 +153,15 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
             try
             {
                 CntRs GetCnt = new CntRs();
-                // Each value is stored in its bindable property and added to its buffer in one
-                // expression. If a read throws partway through, the buffers before that point
-                // already have an extra sample.
-                BufCntM.Add(CntM=_fa450Sens.getCntM());
+                // All values are read first, then each is stored in its bindable property and
+                // added to its buffer, so a read that throws adds to no buffer.
+                uint cntM = _fa450Sens.getCntM();
                 GetCnt = _fa450Sens.getCntRS();
+                float temp = _fa450Sens.getTemp();
+                BufCntM.Add(CntM = cntM);
                 BufCntR.Add(CntR = GetCnt.CntR);
                 BufCntS.Add(CntS = GetCnt.CntS);
-                BufTemp.Add(Temp = _fa450Sens.getTemp());
+                BufTemp.Add(Temp = temp);
                 // A successful read resets the error count, so only consecutive failures count.
                 ErrorCnt = 0;
             }

@@ -310,8 +310,8 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
             _CalSens = new CalibrationSensor(sensor);
         }
             /// <summary>
-            /// Runs on a pool thread. Cancellation ends as NOK. Any other exception ends the task
-            /// as faulted with no status report, so the buttons keep their RUNNING state.
+            /// Runs on a pool thread. Cancellation ends as NOK. Any other exception ends as NOK
+            /// too and is shown on the UI thread.
             /// </summary>
             private void CalibTask()
         {
@@ -323,6 +323,11 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
             catch (OperationCanceledException)
             {
                 ShowCalPRes(CalSet, CalStat.NOK);
+            }
+            catch (Exception exception)
+            {
+                ShowCalPRes(CalSet, CalStat.NOK);
+                _dispatcher.BeginInvoke(new Action<Exception>(ExceptionHandler.Handle), exception);
             }
         }
 

@@ -97,9 +97,6 @@ namespace Sensor_Service_Software.Oc.ViewModel
         {
             try
             {
-                // Uses the selected index as it stands before this refresh.
-                SelectedCalibrationDescription.Set(_modbus.getPidCalibrationDescription(_CalibrationDescriptionSelectedIndex));
-
                 CalibrationList.Clear();
                 // The device has slots 0 to 14, one description per slot.
                 for (ushort i = 0; i < 15; i++)
@@ -109,6 +106,8 @@ namespace Sensor_Service_Software.Oc.ViewModel
 
                 CalibrationParameter.Set(_modbus.getPidCalibrationParameter());
                 CalibrationDescriptionSelectedIndex = CalibrationDescriptionCopiedSelectedIndex = (ushort)CalibrationParameter.Data.SelectedGas;
+                // Uses the selected index as this refresh has just set it.
+                SelectedCalibrationDescription.Set(_modbus.getPidCalibrationDescription(_CalibrationDescriptionSelectedIndex));
             }
             catch (Exception ex)
             {
