@@ -29,7 +29,7 @@ namespace ModbusLib
 
 			try
 			{
-				Ping pinger = new Ping();
+				using Ping pinger = new Ping();
 				PingReply reply = pinger.Send(_ipAddress);
 				if (reply.Status == IPStatus.Success)
 				{
@@ -176,7 +176,7 @@ namespace ModbusLib
 					if (GetConnectionStatus()) // is the device pinngable
 					{
 
-						if (_client != null && _client.Client?.Connected == true)
+						if (_client != null)
 						{
 							Dispose();
 						}
