@@ -22,8 +22,7 @@ namespace FT232R_Pins_Control
                 ftStatus = myFtdiDevice.GetDeviceList(ftdiDeviceList);
                 for (UInt32 i = 0; i < ftdiDeviceCount; i++)
                 {
-                    // The same handle is reopened for each adapter without closing the previous
-                    // one, and failing statuses here are not checked.
+                    // Failing statuses here are not checked.
                     ftStatus = myFtdiDevice.OpenBySerialNumber(ftdiDeviceList[i].SerialNumber);
                     string FTDI_comportName;
                     ftStatus = myFtdiDevice.GetCOMPort(out FTDI_comportName);
@@ -40,6 +39,8 @@ namespace FT232R_Pins_Control
                         // adapters the loop never runs and no error is raised.
                         throw new Exception("Incorrect port name " + comPortName);
                     }
+                    // Not the wanted adapter: closed before the handle opens the next one.
+                    myFtdiDevice.Close();
                 }
                 myFtdiDevice.Close();
             }

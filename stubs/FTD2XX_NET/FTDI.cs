@@ -23,6 +23,10 @@ namespace FTD2XX_NET
         /// State of the RTS line as last set through SetRTS.
         /// </summary>
         public bool Rts { get; internal set; }
+        /// <summary>
+        /// Held open by a handle; another handle cannot open it until that one is closed.
+        /// </summary>
+        public bool IsOpen { get; internal set; }
 
         public SimulatedAdapter(string serialNumber, string description, string comPort)
         {
@@ -91,14 +95,23 @@ namespace FTD2XX_NET
         }
 
         /// <summary>
-        /// Opens the adapter with this serial number on this handle (a handle still open is
-        /// replaced, as the driver does).
+        /// Opens the adapter with this serial number on this handle. An adapter held open elsewhere
+        /// is refused; a handle still open is replaced, as the driver does, and its adapter stays
+        /// held.
         /// </summary>
         public FT_STATUS OpenBySerialNumber(string serialnumber)
         {
             lock (Adapters)
-                _opened = Adapters.FirstOrDefault(a => a.SerialNumber == serialnumber);
-            return _opened == null ? FT_STATUS.FT_DEVICE_NOT_FOUND : FT_STATUS.FT_OK;
+            {
+                var adapter = Adapters.FirstOrDefault(a => a.SerialNumber == serialnumber);
+                if (adapter == null)
+                    return FT_STATUS.FT_DEVICE_NOT_FOUND;
+                if (adapter.IsOpen)
+                    return FT_STATUS.FT_DEVICE_NOT_OPENED;
+                _opened = adapter;
+                _opened.IsOpen = true;
+                return FT_STATUS.FT_OK;
+            }
         }
 
         public FT_STATUS GetCOMPort(out string ComPortName)
@@ -127,6 +140,7 @@ namespace FTD2XX_NET
         {
             if (_opened == null)
                 return FT_STATUS.FT_INVALID_HANDLE;
+            _opened.IsOpen = false;
             _opened = null;
             return FT_STATUS.FT_OK;
         }

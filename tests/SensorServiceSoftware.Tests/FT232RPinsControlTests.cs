@@ -37,6 +37,8 @@ namespace SensorServiceSoftware.Tests
             FT232RL.Set_RTS("COM4", false);
             Assert.True(adapter.Rts);
             Assert.False(other.Rts);
+            // the adapter passed over is closed again, so it is still listed
+            Assert.Equal(2, FT232RL.GetFtdiPorts().Count);
         }
 
         [Fact]
