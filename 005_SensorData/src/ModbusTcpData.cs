@@ -59,7 +59,15 @@ namespace SensorData
         /// <summary>
         /// ModBus Word Order
         /// </summary>
-        public eMbWordOrder WordOder { get => _wordOder; set => _wordOder = value; }
+        public eMbWordOrder WordOder
+        {
+            get => _wordOder;
+            set
+            {
+                _wordOder = value;
+                RaisePropertyChanged("WordOder");
+            }
+        }
 
         /// <summary>
         /// SocketTimeout is not held by this object, so it is always 0 in the result.
@@ -80,8 +88,6 @@ namespace SensorData
         {
             Id = set.Id;
             Port = set.Port;
-            // The word order goes through a setter that does not notify, so bound views keep the
-            // old value.
             WordOder = set.WordOrder;
         }
 
