@@ -206,6 +206,7 @@ namespace Network
                 }
                 catch
                 {
+                    UDPclient.Close();
                     Location =" ";                                                  // field not supported
                 }
                 return Location;
