@@ -149,7 +149,7 @@ namespace GalleVex
             {
                 // Reads a fixed 121 registers from the calibration address whatever the count, so
                 // the stored count must fit in that block or the reader runs past the buffer.
-                var mBufStream = new ModbusLib.ModbusStreamReader(_Modbus.Interface.ReadHoldingRegisters(62000, 121), _Modbus.WordOrder);
+                var mBufStream = new ModbusLib.ModbusStreamReader(_Modbus.Interface.ReadHoldingRegisters(MOD_ADR_CALVAL, 121), _Modbus.WordOrder);
                 var length = mBufStream.ReadU16();
                 for (int i = 0; i < length; ++i)
                 {
@@ -188,14 +188,14 @@ namespace GalleVex
             mBufStream.Write(dat.FrostP);
             mBufStream.Write((float)dat.RelHum);
 
-            _Modbus.Interface.WriteMultipleRegisters(62004, mBufStream.GetBuffer());
+            _Modbus.Interface.WriteMultipleRegisters(MOD_ADR_CALTEMPVAL, mBufStream.GetBuffer());
         }
         public bool getTempCompVal(ref HumCalibration.CalibrationPoint dat)
         {
             ushort[] datai;
             // 14 registers match the writer: 2 for the flag plus 12 for the point fields, read in
             // the same order as setTempCompVal writes them.
-            datai = _Modbus.Interface.ReadHoldingRegisters(62004, 14);
+            datai = _Modbus.Interface.ReadHoldingRegisters(MOD_ADR_CALTEMPVAL, 14);
             var mBufStream = new ModbusLib.ModbusStreamReader(datai, _Modbus.WordOrder);
 
             // Any nonzero flag counts as enabled; the point fields are copied into the caller's
@@ -215,13 +215,13 @@ namespace GalleVex
         {
             var mBufStream = new ModbusLib.ModbusStreamWriter(_Modbus.WordOrder);
             mBufStream.Write(val);
-            _Modbus.Interface.WriteMultipleRegisters(62010, mBufStream.GetBuffer());
+            _Modbus.Interface.WriteMultipleRegisters(MOD_ADR_AMBTEMPOFFSET, mBufStream.GetBuffer());
         }
 
         public float getAmbientTempOffset()
         {
             ushort[] datai;
-            datai = _Modbus.Interface.ReadHoldingRegisters(62010, 2);
+            datai = _Modbus.Interface.ReadHoldingRegisters(MOD_ADR_AMBTEMPOFFSET, 2);
             var mBufStream = new ModbusLib.ModbusStreamReader(datai, _Modbus.WordOrder);
             return mBufStream.ReadFloat();
         }
@@ -288,12 +288,12 @@ namespace GalleVex
             mBufStream.Write(set.AutoCalBndLow);
             mBufStream.Write(set.BoundaryRandomDeviation);
 
-            _Modbus.Interface.WriteMultipleRegisters(62006, mBufStream.GetBuffer());
+            _Modbus.Interface.WriteMultipleRegisters(MOD_ADR_BOUNDARY, mBufStream.GetBuffer());
         }
         public Boundary getBoundary()
         {
             // 16 registers: the packed flag word, the reload word and seven floats (14 registers).
-            var datai = _Modbus.Interface.ReadHoldingRegisters(62006, 16);
+            var datai = _Modbus.Interface.ReadHoldingRegisters(MOD_ADR_BOUNDARY, 16);
             var mBufStream = new ModbusLib.ModbusStreamReader(datai, _Modbus.WordOrder);
 
             Boundary dat = new Boundary();
@@ -322,13 +322,13 @@ namespace GalleVex
             // AutoCalDelay is a 32-bit value over two registers; the class defaults it to 3600.
             mBufStream.Write(set.AutoCalDelay);
 
-            _Modbus.Interface.WriteMultipleRegisters(62016, mBufStream.GetBuffer());
+            _Modbus.Interface.WriteMultipleRegisters(MOD_ADR_BOUNDARY_EXT, mBufStream.GetBuffer());
         }
 
         public BoundaryExtended getBoundaryExtended()
         {
             var dat = new BoundaryExtended();
-            var datai = _Modbus.Interface.ReadHoldingRegisters(62016, 2);
+            var datai = _Modbus.Interface.ReadHoldingRegisters(MOD_ADR_BOUNDARY_EXT, 2);
             var mBufStream = new ModbusLib.ModbusStreamReader(datai, _Modbus.WordOrder);
             
             dat.AutoCalDelay = mBufStream.ReadU32();
@@ -347,14 +347,14 @@ namespace GalleVex
             mBufStream.Write(odat.RefDp);
             mBufStream.Write(odat.RelHumOffset);
 
-            _Modbus.Interface.WriteMultipleRegisters(62014, mBufStream.GetBuffer());
+            _Modbus.Interface.WriteMultipleRegisters(MOD_ADR_ONEPOINTCALIB, mBufStream.GetBuffer());
         }
         public Offset getOnePointCalibration()
         {
             var odat = new Offset();
             // Same 9-register layout as setOnePointCalibration: Cnt, Temp, SensorDp, RefDp,
             // RelHumOffset.
-            var datai = _Modbus.Interface.ReadHoldingRegisters(62014, 9);
+            var datai = _Modbus.Interface.ReadHoldingRegisters(MOD_ADR_ONEPOINTCALIB, 9);
             var mBufStream = new ModbusLib.ModbusStreamReader(datai, _Modbus.WordOrder);
             odat.Cnt = mBufStream.ReadU16();
             odat.Temp = mBufStream.ReadFloat();
@@ -373,13 +373,13 @@ namespace GalleVex
             mBufStream.Write(set.TempHigh);
             mBufStream.Write(set.FactorHigh);
 
-            _Modbus.Interface.WriteMultipleRegisters(62020, mBufStream.GetBuffer());
+            _Modbus.Interface.WriteMultipleRegisters(MOD_ADR_AUTOTEMPCOMP, mBufStream.GetBuffer());
         }
         public AutoCalibrationTemperatureCompensation getAutoCalTempComp()
         {
             var dat = new AutoCalibrationTemperatureCompensation();
             // 9 registers: one 16-bit enable word plus four floats.
-            var datai = _Modbus.Interface.ReadHoldingRegisters(62020, 9);
+            var datai = _Modbus.Interface.ReadHoldingRegisters(MOD_ADR_AUTOTEMPCOMP, 9);
             var mBufStream = new ModbusLib.ModbusStreamReader(datai, _Modbus.WordOrder);
 
             dat.Enable = mBufStream.ReadU16() != 0;
@@ -450,12 +450,12 @@ namespace GalleVex
             mBufStream.Write(odat.RefDp);
             mBufStream.Write(odat.RelHumOffset);
 
-            _Modbus.Interface.WriteMultipleRegisters(62008, mBufStream.GetBuffer());
+            _Modbus.Interface.WriteMultipleRegisters(MOD_ADR_STDOFFSET, mBufStream.GetBuffer());
         }
         public Offset getStdOffset()
         {
             Offset odat = new Offset();
-            var datai = _Modbus.Interface.ReadHoldingRegisters(62008, 9);
+            var datai = _Modbus.Interface.ReadHoldingRegisters(MOD_ADR_STDOFFSET, 9);
             var mBufStream = new ModbusLib.ModbusStreamReader(datai, _Modbus.WordOrder);
             odat.Cnt = mBufStream.ReadU16();
             odat.Temp = mBufStream.ReadFloat();
