@@ -92,9 +92,8 @@ namespace FT232R_Pins_Control
 
         public static List<FTDIPort> GetFtdiPorts(string description)
         {
-            List<FTDIPort> lst_ftdi = new List<FTDIPort>();
+            List<FTDIPort> lst_ftdi = GetFtdiPorts();
             List<FTDIPort> lst = new List<FTDIPort>();
-            lst_ftdi = GetFtdiPorts();
             foreach (FTDIPort lst_pop in lst_ftdi)
             {
                 // Exact, case-sensitive match on the full description string.
