@@ -42,7 +42,7 @@ namespace Network.View
 
             try
             {
-                DetectedDeviceVM dev = ((GridControl)gcDevices).SelectedItem as DetectedDeviceVM;
+                DetectedDeviceVM dev = gcDevices.SelectedItem as DetectedDeviceVM;
                 if (dev == null)
                 {
                     return;
