@@ -91,7 +91,7 @@ namespace SensorData
         /// </summary>
         public static string getUnitName(uint UnitIndex)
         {
-            return units[UnitIndex] as string;
+            return units[UnitIndex];
         }
 
         /// <summary>
