@@ -68,7 +68,7 @@ namespace SensorData
             Par = 1;
             Enable = true;
             // Same number as eMbWordOrder.ABCD.
-            WordOrder = 43981; // 0xABCD
+            WordOrder = (ushort)eMbWordOrder.ABCD; // 0xABCD
         }
     }
 }
