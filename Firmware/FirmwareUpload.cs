@@ -159,7 +159,7 @@ namespace Firmware
         {
             try
             {
-                _modbus.writeSecureRegister(WRITE_CMD_BOOT_MODE, (UInt32)0x00000000);
+                _modbus.writeSecureRegister(WRITE_CMD_BOOT_MODE, 0x00000000);
             }
             catch (InvalidOperationException ex)
             {

@@ -129,7 +129,7 @@ namespace Firmware
                             }
                         }
 
-                        OnUpdateProgress((int)(100));
+                        OnUpdateProgress(100);
                     }
                 }
             }
