@@ -31,13 +31,12 @@ namespace Firmware
 
         private void ReadHeader(string filePath, int headerOffset)
         {
-            FileStream fs;
             // Sized headerOffset + HEADER_SIZE, but the header is read into the start of the
             // buffer.
             byte[] data = new byte[headerOffset + HEADER_SIZE];
             int index = 0;
 
-            using (fs = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+            using (FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 // Requires more than headerOffset + 116 bytes; a file exactly that size is
                 // rejected.
@@ -167,8 +166,7 @@ namespace Firmware
         /// </summary>
         protected static DateTime ToCSharpTime(UInt64 unixTime)
         {
-            DateTime time1 = new DateTime(1970, 1, 1);
-            return time1.AddSeconds(unixTime);
+            return new DateTime(1970, 1, 1).AddSeconds(unixTime);
         }
     }
 }
