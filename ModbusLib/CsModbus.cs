@@ -881,7 +881,7 @@ namespace ModbusLib
         public void ResetToFactorySettings()
         {
             // SERIAL_NUMBER [32-bit]     - Device serial number
-            uint SerialNumber = getU32(0);
+            uint SerialNumber = getU32(MOD_ADR_SERIAL);
 
             // default value for read timeout: 1000
             int oldTimeout = Interface.GetReadTimeout();
