@@ -347,7 +347,7 @@ namespace ModbusLib
                     // The pause gives the device time to come back after resetDevice before it is
                     // addressed again.
                     Thread.Sleep(400);
-                    setConnectionMode((byte)1);
+                    setConnectionMode(1);
                     // The master talks to unit 1 until the new id has been stored, and only then
                     // switches to id.
                     Interface.SetSlaveId(1);
@@ -543,7 +543,7 @@ namespace ModbusLib
             }
             else
             {
-                retVal[i] = (ushort)0;
+                retVal[i] = 0;
             }
             return (retVal);
         }
@@ -1645,7 +1645,7 @@ namespace ModbusLib
             sw.Write((ushort)set.Baud);
             sw.Write((ushort)set.Par);
             sw.Write((ushort)set.Stop);
-            sw.Write((ushort)set.WordOrder);
+            sw.Write(set.WordOrder);
             // Enable is written as 0xFF or 0x00. getRs485 tests only the low byte.
             sw.Write((ushort)(set.Enable ? (byte)0xFF : (byte)0x00));
 
