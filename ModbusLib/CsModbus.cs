@@ -627,8 +627,7 @@ namespace ModbusLib
         public float getFloat(ushort adr)
         {
             var sr = new ModbusStreamReader(Interface.ReadHoldingRegisters(adr, 2), WordOrder);
-            var value = sr.ReadFloat();
-            return value;
+            return sr.ReadFloat();
         }
 
         public void setFloat(ushort adr, float val)
@@ -644,8 +643,7 @@ namespace ModbusLib
         public uint getU32(ushort adr)
         {
             var sr = new ModbusStreamReader(Interface.ReadHoldingRegisters(adr, 2), WordOrder);
-            var value = sr.ReadU32();
-            return value;
+            return sr.ReadU32();
         }
 
         public void setU32(ushort adr, uint val)
@@ -677,8 +675,7 @@ namespace ModbusLib
         public ushort getU16(ushort adr)
         {
             var sr = new ModbusStreamReader(Interface.ReadHoldingRegisters(adr, 1), WordOrder);
-            var value = sr.ReadU16();
-            return value;
+            return sr.ReadU16();
         }
 
         public void writeSecureRegister(ushort adr, ulong value)

@@ -85,8 +85,7 @@ namespace ModbusLib
 
 			_idx += registerLength;
 
-			string str = Encoding.UTF8.GetString(bytes.ToArray());
-			return str;
+			return Encoding.UTF8.GetString(bytes.ToArray());
 		}
 		/// <summary>
 		/// Unsigned seconds since 1970-01-01; the result has Kind Unspecified.
@@ -94,8 +93,7 @@ namespace ModbusLib
 		public DateTime ReadDateTime()
 		{
 			uint secondsSinceEpoch = ReadU32();
-			DateTime dateTime = new DateTime(1970, 1, 1).AddSeconds(secondsSinceEpoch);
-			return dateTime;
+			return new DateTime(1970, 1, 1).AddSeconds(secondsSinceEpoch);
 		}
 		public int GetBufferSize()
 		{
