@@ -1626,9 +1626,9 @@ namespace ModbusLib
             return getU32(MOD_ADR_ETH_MBTCPTIMEOUT);
         }
 
-        public void SetMBTC_SocketTimeout(uint WordOrder)
+        public void SetMBTC_SocketTimeout(uint socketTimeout)
         {
-            setU32(MOD_ADR_ETH_MBTCPTIMEOUT, WordOrder);
+            setU32(MOD_ADR_ETH_MBTCPTIMEOUT, socketTimeout);
         }
 
         /// <summary>
