@@ -425,15 +425,15 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
             AnaSetDat pSetField = new AnaSetDat();
             pSetField.Index = (ushort)Analog_20ValSetIndex;
             pSetField.ErrorIndex = (int)ErrorIdx;
-            pSetField.ScaleLow = System.Convert.ToSingle(Analog4mA);
-            pSetField.ScaleHigh = System.Convert.ToSingle(Analog20mA);
+            pSetField.ScaleLow = Analog4mA;
+            pSetField.ScaleHigh = Analog20mA;
             this._sensor.Modbus.setAnaSettings(SensorData.eAnalogChannel.Ch1, pSetField);
             if (this.AnalogCh2Enabled)
             { // analog channel 2 set
                 pSetField.Index = (ushort)Analog_20ValCh2SetIndex;
                 pSetField.ErrorIndex = (int)ErrorIdx;
-                pSetField.ScaleLow = System.Convert.ToSingle(Analog4mACh2);
-                pSetField.ScaleHigh = System.Convert.ToSingle(Analog20mACh2);
+                pSetField.ScaleLow = Analog4mACh2;
+                pSetField.ScaleHigh = Analog20mACh2;
                 this._sensor.Modbus.setAnaSettings(SensorData.eAnalogChannel.Ch2, pSetField);
             }
         }

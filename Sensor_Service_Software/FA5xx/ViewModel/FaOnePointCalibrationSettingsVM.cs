@@ -58,7 +58,7 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
             {
                 // The value goes to the sensor first. The date is stamped afterwards with the
                 // local PC time.
-                _sensor.setOnePointCalib(Convert.ToSingle((OnePVal)));
+                _sensor.setOnePointCalib(OnePVal);
                 _sensor.setOnePointCalibDate(DateTime.Now);
                 // After a 5 ms pause, count, offset and date are read back, so the display shows
                 // the sensor's values rather than local ones.

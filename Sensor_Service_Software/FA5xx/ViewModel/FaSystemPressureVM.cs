@@ -159,8 +159,8 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
                 // The backing fields are used. The option flag from the last Get decides whether
                 // internal settings are written, so if no Get has succeeded they are skipped.
                 pres.SysPresExtEnable = _extPresEnabled;
-                pres.SysPres = Convert.ToSingle(_SysPres);
-                pres.RefPres = Convert.ToSingle(_refPres);
+                pres.SysPres = _SysPres;
+                pres.RefPres = _refPres;
                 // System pressure is written first. If that call throws, the internal sensor
                 // settings are not written.
                 _sensor.setSysPresSet(pres);
