@@ -6,7 +6,6 @@ using MvvmFoundation.Wpf;
 using Firmware;
 using SensorData;
 using ModbusLib;
-using MvvM_Helpers.ViewModel;
 using System.Windows;
 using Sensor_Service_Software.Settings;
 using System.Windows.Controls;
@@ -42,8 +41,8 @@ namespace Sensor_Service_Software.ViewModel
             // built on the UI thread. The upload callbacks are marshalled back through it.
             _dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
             _sensor = reference;
-            ((DataViewModel<FactoryData>)SensorFactoryData).Set(factoryData);
-            ((DataViewModel<FactoryData>)SensorFactoryData).Data.Type = SensorType.GetTypeName(SensorFactoryData.CodeSignature);
+            SensorFactoryData.Set(factoryData);
+            SensorFactoryData.Data.Type = SensorType.GetTypeName(SensorFactoryData.CodeSignature);
 
             // Create SensUp
             FirmwareUploadSettings UploadSettings = GetUploadSettings(SensorType.GetCpuType(SensorFactoryData.CodeSignature));
