@@ -1,6 +1,7 @@
 using GalleVex;
 using MvvmFoundation.Wpf;
 using Sensor_Service_Software.FA5xx.UserControls;
+using Sensor_Service_Software.Sensor;
 using System;
 using System.Windows;
 using Utilities;
@@ -115,9 +116,9 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
             try
             {
                 var options = _sensor.Modbus.getOption();
-                // Bit 0x0020 of the option word decides whether an internal pressure sensor is
+                // The Pressure bit of the option word decides whether an internal pressure sensor is
                 // treated as installed.
-                if ((options & 0x0020) == 0x0020)
+                if ((options & (uint)eOption.Pressure) == (uint)eOption.Pressure)
                 {
                     InternalPressureSensor = true;
                 }
