@@ -152,15 +152,14 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
         {
             try
             {
-                CntRs GetCnt = new CntRs();
                 // All values are read first, then each is stored in its bindable property and
                 // added to its buffer, so a read that throws adds to no buffer.
                 uint cntM = _fa450Sens.getCntM();
-                GetCnt = _fa450Sens.getCntRS();
+                CntRs cntRS = _fa450Sens.getCntRS();
                 float temp = _fa450Sens.getTemp();
                 BufCntM.Add(CntM = cntM);
-                BufCntR.Add(CntR = GetCnt.CntR);
-                BufCntS.Add(CntS = GetCnt.CntS);
+                BufCntR.Add(CntR = cntRS.CntR);
+                BufCntS.Add(CntS = cntRS.CntS);
                 BufTemp.Add(Temp = temp);
                 // A successful read resets the error count, so only consecutive failures count.
                 ErrorCnt = 0;
