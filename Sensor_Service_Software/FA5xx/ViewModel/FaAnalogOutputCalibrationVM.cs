@@ -34,11 +34,11 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
         /// <summary>
         /// Old is only a placeholder until the constructor stores the detected version.
         /// </summary>
-        private eAnalogCalibrationVersion _AnalogCalibrationState = eAnalogCalibrationVersion.Old;
+        private eAnalogCalibrationVersion _AnalogCalibrationVersion = eAnalogCalibrationVersion.Old;
         public eAnalogCalibrationVersion AnalogCalibrationVersion
         {
-            get { return _AnalogCalibrationState; }
-            set { _AnalogCalibrationState = value; RaisePropertyChanged("AnalogCalibrationVersion"); }
+            get { return _AnalogCalibrationVersion; }
+            set { _AnalogCalibrationVersion = value; RaisePropertyChanged("AnalogCalibrationVersion"); }
         }
 
         private eAnalogChannel _SelectedChannel = eAnalogChannel.Ch1;
