@@ -40,10 +40,10 @@ namespace Sensor_Service_Software.View
 		/// </summary>
 		private void NumericOnly(object sender, TextCompositionEventArgs e)
 		{
-			e.Handled = IsTextNumeric(e.Text);
+			e.Handled = ContainsNonDigit(e.Text);
 		}
 
-		private static bool IsTextNumeric(string str)
+		private static bool ContainsNonDigit(string str)
 		{
 			var reg = new Regex("[^0-9]");
 			return reg.IsMatch(str);
