@@ -531,8 +531,7 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
                 saveCalPoints.DefaultExt = ".xml";
                 saveCalPoints.Filter = "XML documents |*.xml";
 
-                bool? result;
-                result = saveCalPoints.ShowDialog();
+                bool? result = saveCalPoints.ShowDialog();
                 if (result == true)
                 {
                     CalPointSettings calPSettings = new CalPointSettings();
@@ -576,8 +575,7 @@ namespace Sensor_Service_Software.FA5xx.ViewModel
                 {
                     loadCalPoints.InitialDirectory = ProgramSettings.Instance.CalibrationPath;
                 }
-                bool? result;
-                result = loadCalPoints.ShowDialog();
+                bool? result = loadCalPoints.ShowDialog();
                 if (result == true)
                 {
                     using (new WaitCursor())
