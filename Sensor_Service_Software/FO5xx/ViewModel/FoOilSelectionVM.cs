@@ -14,7 +14,7 @@ namespace Sensor_Service_Software.FO5xx.ViewModel
     {
         // oil parameter
         private ObservableCollection<Oil> _Oils = new ObservableCollection<Oil>();
-        private Oil _SelectedOilParameter = new Oil();
+        private Oil _SelectedOil = new Oil();
 
         // oil parameter command
         private RelayCommand _SetOilParameterCommand;
@@ -45,10 +45,10 @@ namespace Sensor_Service_Software.FO5xx.ViewModel
         
         public Oil SelectedOil
         {
-            get { return _SelectedOilParameter; }
+            get { return _SelectedOil; }
             set
             {
-                _SelectedOilParameter = value;
+                _SelectedOil = value;
                 RaisePropertyChanged("SelectedOil");
             }
         }
